@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A growth lives for Source.GrowthDuration seconds. It hits each enemy once for 1 damage plus
+/// knockback, and plays a quarter-scale burst when destroyed.
+/// </summary>
+public class GrowPassive : MonoBehaviour
+{
+    public GrowShoot Source;
+    public float Id;
+    public float Age;
+    private float _timeout = 1.5f;
+
+    private List<GameObject> _targets;
+
+    // Use this for initialization
+    void Start()
+    {
+        // Age is real time at Start and is used below to decide which of two touching growths
+        // survives.
+        Age = Time.realtimeSinceStartup;
+        _targets = new List<GameObject>();
+
+        _timeout = Source.GrowthDuration;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        _timeout -= Time.deltaTime;
+        if (_timeout <= 0f)
+        {
+            Destroy(this.gameObject);
+        }
+    }
+
+    void OnDestroy()
+    {
+        Source.explodeParticle(this.gameObject, 0.25f);
+    }
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        BoxCollider2D selfBullet = other as BoxCollider2D;
+
+        if (selfBullet == null)
+        {
+            return;
+        }
+
+        GrowPassive bulletPassive = selfBullet.GetComponent<GrowPassive>();
+        Entity targetScript = selfBullet.gameObject.GetComponent<Entity>();
+        Bullet targetBullet = selfBullet.gameObject.GetComponent<Bullet>();
+
+        //Variation Passed Check
+        if (bulletPassive != null && bulletPassive.Id != Id && bulletPassive.Age < Age)
+        {
+            Destroy(selfBullet.gameObject);
+        }
+
+        //Check if enemy and not already hit
+        if (selfBullet.gameObject.tag == "Enemy" && !_targets.Contains(selfBullet.gameObject))
+        {
+            _targets.Add(selfBullet.gameObject);
+            Source.DoKnockback(this.gameObject, selfBullet.gameObject, Source.KnockbackForce, Source.KnockbackForce, 0.1f);
+
+            if (targetScript != null)
+            {
+                targetScript.TakeDamage(1, ShootBase.CreateDummy(Source.gameObject), Source.gameObject);
+                Source.explodeParticle(this.gameObject, 1f);
+            }
+        }
+
+        //Bullet Intercept
+        if (Source.BulletIntercept && targetBullet != null && targetBullet.Source.gameObject.tag == "Enemy")
+        {
+            Destroy(selfBullet.gameObject);
+        }
+    }
+}
