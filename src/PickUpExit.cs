@@ -31,7 +31,7 @@ public class PickUpExit : PickUpBase
                 GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
                 Collider2D cc = Physics2D.OverlapCircle(gameObject.transform.position, 5.0f, 1 << LayerMask.NameToLayer("Players"));
 
-                if ((GameManager.Instance.Mode != GameManager.GameMode.CHECKPOINT || enemies.Length == 0) && cc != null && cc.gameObject.GetComponent<CharControl>() != null && cc.gameObject.GetComponent<CharControl>().ReceivePlayerInput)
+                if ((GameManager.Instance.Mode != GameMode.CHECKPOINT || enemies.Length == 0) && cc != null && cc.gameObject.GetComponent<CharControl>() != null && cc.gameObject.GetComponent<CharControl>().ReceivePlayerInput)
                 {
                     _didPickup = true;
                     _owner = cc.gameObject;
