@@ -87,7 +87,7 @@ public class CharControl : MonoBehaviour, IPreloadable {
         LeanTween.delayedCall(gameObject, 0.5f, () => {
             GameObject death = GameObject.Instantiate(_alienDeathEffect) as GameObject;
             death.transform.SetParent(GameObject.Find("GameStage").transform);
-            death.transform.localPosition = gameObject.transform.localPosition + TargetFunctions.getSpriteOffset(gameObject);
+            death.transform.localPosition = gameObject.transform.localPosition + (Vector3)TargetFunctions.getSpriteOffset(gameObject);
         });
     }
 

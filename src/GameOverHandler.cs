@@ -100,7 +100,7 @@ public class GameOverHandler : MonoBehaviour
             _popup.transform.Find("GameOverPopup/Best/Coins").gameObject.GetComponent<Text>().text = SaveManager.Instance.GetHighScoreSurvival().ToString("D6");
         }
 
-        int mult = GameManager.Instance.CoinMultiplier;
+        float mult = GameManager.Instance.CoinMultiplier;
         
         // The web demo hides the title and Best panels, shows the Demo panel and moves the score
         // and buttons to fill the gap.

@@ -14,8 +14,8 @@ public class GhostShoot : ShootBase
 
     protected override void preloadVirtual()
     {
-        _fireAudio = AssetManager.Instance.Load("Audio/energygun");
-        _hitAudio = AssetManager.Instance.Load("Audio/energygun_hit");
+        _fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun");
+        _hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun_hit");
         _bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/projectile_geist/Ghost_Bullet");
         _impactMaterial = AssetManager.Instance.LoadMaterial("Particles/asset_green_impact");
         _particleHit = AssetManager.Instance.Load("Particles/AlienImpact");

@@ -17,8 +17,8 @@ public class GrowShoot : ShootBase
 
     protected override void preloadVirtual()
     {
-        _fireAudio = AssetManager.Instance.Load("Audio/energygun");
-        _hitAudio = AssetManager.Instance.Load("Audio/energygun_hit");
+        _fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun");
+        _hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun_hit");
 
         sr = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "Brick");
         _impactMaterial = AssetManager.Instance.LoadMaterial("Particles/asset_rocketeer_impact");

@@ -78,7 +78,7 @@ public class LoadingTransition : MonoBehaviour
         }
     }
 
-    public void StartTransition(bool transitionIn)
+    public void StartTransition(bool transitionIn = false)
     {
         FadeLoad.transform.Find("Bar").localScale = new Vector3(0, 1, 1);
 

@@ -123,7 +123,7 @@ public class PickupPowerup : PickUpBase {
 			}
 		}
 		foreach (GameObject target in list) {
-			GameObject go2 = (GameObject) Instantiate (AssetManager.Instance.Load("YellowExplosion"), target.transform.position + TargetFunctions.getSpriteOffset (target), target.transform.rotation);
+			GameObject go2 = (GameObject) Instantiate (AssetManager.Instance.Load("YellowExplosion"), target.transform.position + (Vector3)TargetFunctions.getSpriteOffset (target), target.transform.rotation);
 			ParticleSystem ps = go2.GetComponent<ParticleSystem>();
 			ps.GetComponent<Renderer>().sortingLayerName = "Animations";
 			var buff = new BuffBase ();

@@ -79,7 +79,7 @@ public class PopupConfirmHandler : MonoBehaviour {
 		_message.GetComponent<Text>().text = message;
 	}
 
-	public void SetCallBacks (System.Action actionConfirm, System.Action actionCancel) {
+	public void SetCallBacks (System.Action actionConfirm, System.Action actionCancel = null) {
 		_confirmCallback = actionConfirm;
 		_cancelCallback = actionCancel;
 	}
