@@ -5,9 +5,26 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Player
+public static class Player
 {
 	static int Main()
+	{
+		string reached = Play();
+		PlayerPrefs.Save();
+		if (reached == null)
+		{
+			Console.WriteLine("The splash did not hand over to another scene.");
+			return 1;
+		}
+		Console.WriteLine("Scene reached: " + reached);
+		return 0;
+	}
+
+	/// <summary>
+	/// Builds the splash scene and steps at most a minute of game time (the splash takes a few
+	/// seconds); gives the name of the scene it handed over to, or null.
+	/// </summary>
+	public static string Play()
 	{
 		string reached = null;
 		SceneManager.sceneLoaded += (scene, mode) => reached = scene.name;
@@ -26,18 +43,10 @@ static class Player
 		}
 		splash.AddComponent<SplashScreenHandler>();
 
-		// At most a minute of game time; the splash takes a few seconds.
 		for (int frame = 0; reached == null && frame < 60 * 60; frame++)
 		{
 			EngineLoop.Step(1f / 60f);
 		}
-		PlayerPrefs.Save();
-		if (reached == null)
-		{
-			Console.WriteLine("The splash did not hand over to another scene.");
-			return 1;
-		}
-		Console.WriteLine("Scene reached: " + reached);
-		return 0;
+		return reached;
 	}
 }
