@@ -46,6 +46,7 @@ public static class FuseSDK
 		EngineLoop.FrameUpdate += Deliver;
 		EngineLoop.Resetting += () => {
 			pending.Clear();
+			ready.Clear();
 			SessionStarted = false;
 			AdAvailabilityResponse = null;
 			RewardedAdCompletedWithObject = null;

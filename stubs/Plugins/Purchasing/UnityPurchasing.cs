@@ -120,6 +120,11 @@ namespace UnityEngine.Purchasing
 	{
 		static bool succeedNext;
 
+		static UnityPurchasing()
+		{
+			EngineLoop.Resetting += () => succeedNext = false;
+		}
+
 		/// <summary>Answers at once: the store knows every product the builder names.</summary>
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{

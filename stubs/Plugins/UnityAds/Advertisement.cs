@@ -24,7 +24,7 @@ namespace UnityEngine.Advertisements
 		static Advertisement()
 		{
 			EngineLoop.FrameUpdate += Deliver;
-			EngineLoop.Resetting += () => { pending.Clear(); isInitialized = false; };
+			EngineLoop.Resetting += () => { pending.Clear(); ready.Clear(); isInitialized = false; };
 		}
 
 		public static bool isSupported { get { return true; } }

@@ -218,14 +218,15 @@ namespace UnityEngine
 			return received;
 		}
 
-		/// <summary>The active object at the path: a name, "a/b" (a parent and child), or "/a/b" from a root.</summary>
+		/// <summary>The object at the path: a name, "a/b" (a parent and child), or "/a/b" from a root. The path's
+		/// head must be active; below it the engine walks children as Transform.Find does, inactive ones too.</summary>
 		public static GameObject Find(string name)
 		{
 			bool fromRoot = name.StartsWith("/");
 			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject go in EngineLoop.LiveObjects())
 			{
-				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+				if (go.name != parts[parts.Length - 1]) continue;
 				Transform t = go.trans;
 				int i = parts.Length - 2;
 				for (; i >= 0; i--)
@@ -233,7 +234,7 @@ namespace UnityEngine
 					t = t.parent;
 					if (t == null || t.name != parts[i]) break;
 				}
-				if (i < 0 && (!fromRoot || t.parent == null)) return go;
+				if (i < 0 && (!fromRoot || t.parent == null) && t.gameObject.activeInHierarchy) return go;
 			}
 			return null;
 		}
