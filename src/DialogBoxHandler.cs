@@ -83,7 +83,7 @@ public class DialogBoxHandler : MonoBehaviour
     private void splitText(int chars, int lines)
     {        
         string breakOn = " ";
-        if(LocalizableText.getCurrentLanguage() == SystemLanguage.Chinese.ToString())
+        if(LocalizableText.getCurrentLanguage() == SystemLanguage.ChineseSimplified.ToString())
         {
             breakOn = "，";
         }

@@ -69,7 +69,8 @@ public class DialogManager
         null_dialog.transform.SetParent(parent.transform, false);
 
         // The first dialog shows at once. Later ones stay hidden until the dialogs before them are
-        // unloaded.
+        // unloaded. Dialogs destroyed with their scene while still open leave the stack first.
+        DialogStack.RemoveAll(d => d == null);
         if(DialogStack.Count == 0)
         {
         	DialogStack.Add(null_dialog);
