@@ -186,10 +186,10 @@ public class GameManager{
 		alien.GetComponent<CharControl>().DataIndex = index;
 
 		//Animation layer
-		alien.GetComponentInChildren<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(data.animator_key);
+		alien.GetComponentInChildren<Animator>(true).runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(data.animator_key);
 
 		//set sprite holder here for the time being
-		alien.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<Sprite>(data.sprite_key);
+		alien.GetComponentInChildren<SpriteRenderer>(true).sprite = Resources.Load<Sprite>(data.sprite_key);
 
 		//set for detection in asset manager
 		alien.GetComponent<PreloadInterface>().PreloadFolders.Add(data.textures_folder);
@@ -204,8 +204,8 @@ public class GameManager{
 		}
         
         //Set new dragon-bones animation layer - we prefer after other assets loaded
-        alien.GetComponentInChildren<Animator>().enabled = true;
-        alien.GetComponentInChildren<SpriteRenderer>().sprite = null;
+        alien.GetComponentInChildren<Animator>(true).enabled = true;
+        alien.GetComponentInChildren<SpriteRenderer>(true).sprite = null;
         DragonBonesSprite dbs = alien.transform.Find("HeadRotation")
             .Find("PlayerSprite").gameObject.AddComponent<DragonBonesSprite>();
 		// Indices outside 0 to 13 leave the DragonBonesSprite at its own defaults.
