@@ -21,7 +21,7 @@ public class ModeTests
 		UnityEngine.Random.InitState(11);
 		SaveManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
-		// The unit picked on the character select screen (the starter unit 0's EddieShoot is missing).
+		// The unit picked on the character select screen.
 		GameManager.Instance.SetStarter(1);
 		SceneManager.LoadScene("AgentAliens/MainMenu");
 		EngineLoop.Step(1f / 60f);
