@@ -37,7 +37,7 @@ public class LocalizationTests
 		try
 		{
 			Start("lang");
-			SceneManager.LoadScene("AgentAliens/MainMenu");
+			SceneManager.LoadScene("MainMenu");
 			EngineLoop.Step(1f / 60f);
 
 			// Progress made in English: unit 3 (Tank) bought and upgraded once.

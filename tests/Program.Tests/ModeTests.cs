@@ -23,7 +23,7 @@ public class ModeTests
 		GameManager.Instance.SelfDestruct();
 		// The unit picked on the character select screen.
 		GameManager.Instance.SetStarter(1);
-		SceneManager.LoadScene("AgentAliens/MainMenu");
+		SceneManager.LoadScene("MainMenu");
 		EngineLoop.Step(1f / 60f);
 
 		GameObject camera = new GameObject("Main Camera");

@@ -14,8 +14,8 @@ using Xunit;
 /// </summary>
 public class NewsFeedTests
 {
-	const string NewsServer = "https://files.example/agentaliens/news/";
-	const string AdServer = "https://files.example/agentaliens/ads/";
+	static readonly string NewsServer = NewsFeedDownloadRoutine.SERVER_URL;
+	const string AdServer = "https://files.example/ads/";
 
 	static string Start(string name)
 	{

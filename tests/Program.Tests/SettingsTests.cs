@@ -79,7 +79,7 @@ public class SettingsTests
 
 		// After a restart the menu's music stays silent until sound is turned on again.
 		Start(folder);
-		SceneManager.LoadScene("AgentAliens/MainMenu");
+		SceneManager.LoadScene("MainMenu");
 		EngineLoop.Step(0.02f);
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		EngineLoop.Step(0.02f);
@@ -106,7 +106,7 @@ public class SettingsTests
 	{
 		string folder = NewFolder();
 		Start(folder);
-		SceneManager.LoadScene("AgentAliens/MainMenu");
+		SceneManager.LoadScene("MainMenu");
 		EngineLoop.Step(0.02f);
 		Assert.Equal("Rifle", Label("alien2_name").text);
 

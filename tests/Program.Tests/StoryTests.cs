@@ -145,7 +145,7 @@ public class StoryTests
 	public void NextSectorsDialogShowsAfterALevelWasStartedOverAnOpenDialog()
 	{
 		Start("sectordialog");
-		LoadScene("AgentAliens/MapScreen");
+		LoadScene("MapScreen");
 		LevelSelectHandler levelSelect = MapScene();
 		levelSelect.PopUpLevels(1);
 		EngineLoop.Run(0.5f);
@@ -153,8 +153,8 @@ public class StoryTests
 
 		// The player picks level 1 with the sector's dialog still open, then comes back to the map
 		// and unlocks sector 2 with coins.
-		LoadScene("AgentAliens/Sectors/Sector1/S1L1");
-		LoadScene("AgentAliens/MapScreen");
+		LoadScene("Sectors/Sector1/S1L1");
+		LoadScene("MapScreen");
 		levelSelect = MapScene();
 		SaveManager.Instance.AddCoins(3000);
 		levelSelect.PopUpLevels(2);
