@@ -24,6 +24,7 @@ public class SagaMapHandler : MonoBehaviour {
 		// has not run. Closing it opens the controls popup.
 		if (!SagaMapManager.Instance.Sectors [0].didDialog && !GameManager.Instance.FirstTutorial) {
 			GameObject movie = (GameObject) Instantiate (AssetManager.Instance.Load ("UI/Popup/PopupMovie/0_Intro"));
+			movie.name = "0_Intro";
 			movie.GetComponent<PopupMovieHandler> ().SetCloseCallback (doTutorialPopup);
 			movie.transform.SetParent (GameObject.Find ("Canvas").transform);
 			GOMacros.SetScale (movie, 1f, 1f, 1f);
