@@ -396,7 +396,7 @@ public class CharControl : MonoBehaviour, IPreloadable {
         if (!_nextWallJump) {
             _nextWallJump = true;
             animateSpriteFlip();
-            cloneFlip();
+            StartCoroutine(cloneFlip());
             cloneWallJump();
         }
     }
