@@ -122,6 +122,7 @@ public class EnemyAIWalk : EnemyAIBase {
 	
 	protected void EntityOnHealthDamage(Bullet bullet) {
 		playAnimation("Hit");
+		if(_lastTarget == null) return;
 		
 		// Mathf.Sign(0) returns 1, so an idle enemy counts as facing right here.
 		float s1 = Mathf.Sign(_walkSpeed);
@@ -132,6 +133,7 @@ public class EnemyAIWalk : EnemyAIBase {
 	}
 	
 	protected void EntityOnShieldDamage(Bullet bullet) {
+		if(_lastTarget == null) return;
 		float s1 = Mathf.Sign(_walkSpeed);
 		float s2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
 		if(s1 != s2) {

@@ -15,22 +15,26 @@ using Xunit;
 public class CombatTests
 {
 	/// <summary>
-	/// Starts an endless run with unit <paramref name="starter"/> and builds the RandomMission
-	/// scene's objects the game's scripts look up; returns the hero.
+	/// Starts an endless run with unit <paramref name="starter"/> (after <paramref name="beforeRun"/>,
+	/// e.g. a purchase) and builds the RandomMission scene's objects the game's scripts look up;
+	/// returns the hero. The other gameplay tests start their runs here too.
 	/// </summary>
-	static GameObject StartEndlessRoom(int starter, int seed = 7)
+	internal static GameObject StartEndlessRoom(int starter, int seed = 7, Action beforeRun = null)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "combat-" + Guid.NewGuid().ToString("N")));
 		EngineLoop.Reset();
-		UnityEngine.Random.InitState(seed);
 		SaveManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
+		beforeRun?.Invoke();
 		// A program start: the enemies' shared power-up drop streak (Entity.PRD_N) starts at 1, and
 		// GameEventManager (no SelfDestruct) is built anew with a live routine host.
 		const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
 		typeof(Entity).GetField("PRD_N", statics).SetValue(null, 1);
 		typeof(GameEventManager).GetField("_instance", statics).SetValue(null, null);
 
+		// Seeded before the new GameManager draws its first tile set, so a run does not depend on
+		// the tests before it.
+		UnityEngine.Random.InitState(seed);
 		GameManager gm = GameManager.Instance;
 		gm.SetStarter(starter);
 		gm.StartNewEndlessGame();
@@ -133,17 +137,23 @@ public class CombatTests
 	[Fact]
 	public void HeroShootsFirstTierEnemyDead()
 	{
-		GameObject hero = StartEndlessRoom(1, 5);
+		// The Rifle with its "Damage Up" (upgrade 3) bought to the cap: 12 damage a hit.
+		GameObject hero = StartEndlessRoom(1, 5, () => {
+			for (int i = 0; i < 5; i++)
+				SaveManager.Instance.AddUpgradeForUnit(1, 3);
+		});
 		Assert.IsType<AssaultRifleShoot>(hero.GetComponent<ShootBase>());
 
 		// Once the rooms' first enemies have arrived and the hero stands at the entrance, one of
-		// them is brought 2.5 units in front of the hero.
+		// them is brought 2.5 units in front of the hero, where it holds still (its AI off).
 		EngineLoop.Run(1f);
 		GameObject enemy = GameObject.FindGameObjectsWithTag("Enemy").First();
 		Assert.Contains(GameManager.Instance.EnemyList, e => enemy.name == e.path.Substring("Enemies/".Length) + "(Clone)");
 		Entity life = enemy.GetComponent<Entity>();
 		int full = life.GetHealth();
 		enemy.transform.position = hero.transform.position + new Vector3(2.5f, 0.2f, 0f);
+		enemy.GetComponent<EnemyAIBase>().enabled = false;
+		enemy.GetComponent<CollisionControl2D>().setVelocityX(0f);
 
 		bool sawBullet = false;
 		for (int i = 0; i < 300 && !life.IsDead(); i++)
