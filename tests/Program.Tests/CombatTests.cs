@@ -73,65 +73,43 @@ public class CombatTests
 
 
 	/// <summary>
-	/// Builds the chain of objects named by a path ("CanvasTransition/LoadingFade/Text"), reusing
-	/// the ones that exist, and adds the components to the last.
-	/// </summary>
-	static GameObject Ui(string path, params Type[] components)
-	{
-		Transform parent = null;
-		foreach (string name in path.Split('/'))
-		{
-			Transform found = parent != null ? parent.Find(name) : GameObject.Find(name)?.transform;
-			if (found == null)
-			{
-				found = new GameObject(name).transform;
-				found.SetParent(parent, false);
-			}
-			parent = found;
-		}
-		foreach (Type type in components)
-			parent.gameObject.AddComponent(type);
-		return parent.gameObject;
-	}
-
-	/// <summary>
 	/// The level scene's canvases that the stage-clear sequence (GameEventManager.ExitStage), the
 	/// pause handler and the rescue popup (PowerUpScreenHandler) look up.
 	/// </summary>
 	static void BuildLevelUi()
 	{
-		Ui("CanvasTransition", typeof(Canvas));
-		Ui("CanvasTransition/LoadingFade", typeof(Image));
+		ShopTests.Ui("CanvasTransition", typeof(Canvas));
+		ShopTests.Ui("CanvasTransition/LoadingFade", typeof(Image));
 		foreach (string part in new[] { "Dim", "Text", "Bar", "BarBG" })
-			Ui("CanvasTransition/LoadingFade/" + part, typeof(Image));
-		Ui("CanvasTransition/Clear", typeof(Image));
-		Ui("CanvasTransition/DoorLeft", typeof(Image));
-		Ui("CanvasTransition/DoorRight", typeof(Image));
-		Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
-		Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
-		Ui("CanvasGamepad/Joy");
-		Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
-		LoadingTransition transition = Ui("CanvasTransition", typeof(LoadingTransition)).GetComponent<LoadingTransition>();
+			ShopTests.Ui("CanvasTransition/LoadingFade/" + part, typeof(Image));
+		ShopTests.Ui("CanvasTransition/Clear", typeof(Image));
+		ShopTests.Ui("CanvasTransition/DoorLeft", typeof(Image));
+		ShopTests.Ui("CanvasTransition/DoorRight", typeof(Image));
+		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
+		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
+		ShopTests.Ui("CanvasGamepad/Joy");
+		ShopTests.Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
+		LoadingTransition transition = ShopTests.Ui("CanvasTransition", typeof(LoadingTransition)).GetComponent<LoadingTransition>();
 		transition.InitialOut = false;
 		transition.DoorLeft = GameObject.Find("CanvasTransition/DoorLeft");
 		transition.DoorRight = GameObject.Find("CanvasTransition/DoorRight");
 		transition.FadeLoad = GameObject.Find("CanvasTransition/LoadingFade");
-		Ui("CanvasUI", typeof(GamePauseHandler));
+		ShopTests.Ui("CanvasUI", typeof(GamePauseHandler));
 
 		foreach (string popup in new[] { "PausePopup", "GameOverPopup", "PostStoryPopup", "PreAchievements" })
-			Ui("CanvasTransition/Popup/" + popup);
-		Ui("CanvasTransition/Popup/PowerUpPopup/SelectionCancel", typeof(Button));
+			ShopTests.Ui("CanvasTransition/Popup/" + popup);
+		ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/SelectionCancel", typeof(Button));
 		for (int i = 1; i <= 3; i++)
 		{
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(Button));
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(Button));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
 		}
-		Ui("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule), typeof(UISelector));
+		ShopTests.Ui("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule), typeof(UISelector));
 		// UISelector.Instance is set in its Start, and the popup handler's OnEnable uses it.
 		EngineLoop.Step(0.02f);
-		Ui("CanvasUI", typeof(PowerUpScreenHandler));
-		Ui("CanvasTransition/Popup").SetActive(false);
+		ShopTests.Ui("CanvasUI", typeof(PowerUpScreenHandler));
+		ShopTests.Ui("CanvasTransition/Popup").SetActive(false);
 	}
 
 	[Fact]

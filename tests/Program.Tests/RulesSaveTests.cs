@@ -278,52 +278,31 @@ public class RulesSaveTests
 		camera.AddComponent<Camera>();
 		UISceneHandler ui = camera.AddComponent<UISceneHandler>();
 		camera.AddComponent<AudioManager>();
-		GameObject canvas = Ui("CanvasTransition", typeof(Canvas));
-		GameObject fade = Ui("CanvasTransition/LoadingFade", typeof(Image));
+		GameObject canvas = ShopTests.Ui("CanvasTransition", typeof(Canvas));
+		GameObject fade = ShopTests.Ui("CanvasTransition/LoadingFade", typeof(Image));
 		foreach (string part in new[] { "Bar", "BarBG", "Dim", "Text" })
-			Ui("CanvasTransition/LoadingFade/" + part, typeof(Image));
+			ShopTests.Ui("CanvasTransition/LoadingFade/" + part, typeof(Image));
 		LoadingTransition transition = canvas.AddComponent<LoadingTransition>();
 		transition.InitialOut = false;
-		transition.DoorLeft = Ui("CanvasTransition/DoorLeft", typeof(Image));
-		transition.DoorRight = Ui("CanvasTransition/DoorRight", typeof(Image));
+		transition.DoorLeft = ShopTests.Ui("CanvasTransition/DoorLeft", typeof(Image));
+		transition.DoorRight = ShopTests.Ui("CanvasTransition/DoorRight", typeof(Image));
 		transition.FadeLoad = fade;
-		Ui("Canvas", typeof(Canvas));
-		Ui("Canvas/UICoins/Coins", typeof(Text));
-		Ui("EventSystem", typeof(EventSystem), typeof(RewiredStandaloneInputModule), typeof(UISelector));
+		ShopTests.Ui("Canvas", typeof(Canvas));
+		ShopTests.Ui("Canvas/UICoins/Coins", typeof(Text));
+		ShopTests.Ui("EventSystem", typeof(EventSystem), typeof(RewiredStandaloneInputModule), typeof(UISelector));
 		UISceneHandler.DidInitServices = false;
 		ui.InitializeServices();
 		EngineLoop.Step(Frame);
 		return ui;
 	}
 
-	/// <summary>The object at a path of names, made with a RectTransform where missing, with the given components.</summary>
-	static GameObject Ui(string path, params Type[] components)
-	{
-		Transform parent = null;
-		foreach (string part in path.Split('/'))
-		{
-			Transform found = parent == null ? GameObject.Find(part)?.transform : parent.Find(part);
-			if (found == null)
-			{
-				GameObject go = new GameObject(part);
-				go.AddComponent<RectTransform>();
-				if (parent != null) go.transform.SetParent(parent, false);
-				found = go.transform;
-			}
-			parent = found;
-		}
-		foreach (Type t in components)
-			if (parent.gameObject.GetComponent(t) == null) parent.gameObject.AddComponent(t);
-		return parent.gameObject;
-	}
-
 	/// <summary>The mode select screen: its three slots (endless, survival, boss rush) with their locks.</summary>
 	static GamesModesHandler ModeScreen()
 	{
-		GameObject screen = Ui("Canvas/Modes");
+		GameObject screen = ShopTests.Ui("Canvas/Modes");
 		screen.SetActive(false);
 		for (int slot = 1; slot <= 3; slot++)
-			Ui("Canvas/Modes/Scroll View/Viewport/Content/ModeSlot" + slot + "/Button/Lock", typeof(Image));
+			ShopTests.Ui("Canvas/Modes/Scroll View/Viewport/Content/ModeSlot" + slot + "/Button/Lock", typeof(Image));
 		GamesModesHandler modes = screen.AddComponent<GamesModesHandler>();
 		screen.SetActive(true);
 		EngineLoop.Step(Frame);
@@ -355,8 +334,8 @@ public class RulesSaveTests
 	/// <summary>The menu's coin boost button with its ad components.</summary>
 	static DailyBoostHandler BoostButton()
 	{
-		GameObject go = Ui("Canvas/UIBoost/Boost", typeof(Image), typeof(Button), typeof(AppAds), typeof(NotifIconHandler));
-		Ui("Canvas/UIBoost/Boost/Text", typeof(Text));
+		GameObject go = ShopTests.Ui("Canvas/UIBoost/Boost", typeof(Image), typeof(Button), typeof(AppAds), typeof(NotifIconHandler));
+		ShopTests.Ui("Canvas/UIBoost/Boost/Text", typeof(Text));
 		DailyBoostHandler boost = go.AddComponent<DailyBoostHandler>();
 		EngineLoop.Step(Frame);
 		return boost;
@@ -379,24 +358,24 @@ public class RulesSaveTests
 		floor.layer = LayerMask.NameToLayer("Obstacles");
 		floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
 		floor.transform.position = new Vector3(0f, -1f, 0f);
-		Ui("CanvasUI/HitFlash", typeof(Image));
-		Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
-		Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
+		ShopTests.Ui("CanvasUI/HitFlash", typeof(Image));
+		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
+		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
 		foreach (string popup in new[] { "GameOverPopup", "PostStoryPopup", "PreAchievements" })
-			Ui("CanvasTransition/Popup/" + popup);
-		Ui("CanvasTransition/Popup/PowerUpPopup/SelectionCancel", typeof(Button));
+			ShopTests.Ui("CanvasTransition/Popup/" + popup);
+		ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/SelectionCancel", typeof(Button));
 		for (int i = 1; i <= 3; i++)
 		{
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(Button));
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
-			Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(Button));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
+			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
 		}
-		Ui("CanvasGamepad/Joy");
-		Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
-		Ui("CanvasUI", typeof(Canvas), typeof(GamePauseHandler));
+		ShopTests.Ui("CanvasGamepad/Joy");
+		ShopTests.Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
+		ShopTests.Ui("CanvasUI", typeof(Canvas), typeof(GamePauseHandler));
 		EngineLoop.Step(Frame);
-		Ui("CanvasUI", typeof(PowerUpScreenHandler));
-		Ui("CanvasTransition/Popup").SetActive(false);
+		ShopTests.Ui("CanvasUI", typeof(PowerUpScreenHandler));
+		ShopTests.Ui("CanvasTransition/Popup").SetActive(false);
 
 		GameObject hero = GameManager.Instance.CreateAlien(0);
 		hero.transform.SetParent(stage.transform);
@@ -408,8 +387,8 @@ public class RulesSaveTests
 	/// <summary>The skip-stage popup that starts an endless run.</summary>
 	static SkipStageHandler SkipPopup()
 	{
-		Ui("CanvasTransition/PopupSkipStage/Image/Level", typeof(Text));
-		Ui("CanvasTransition/PopupSkipStage/Image/Coins", typeof(Text));
+		ShopTests.Ui("CanvasTransition/PopupSkipStage/Image/Level", typeof(Text));
+		ShopTests.Ui("CanvasTransition/PopupSkipStage/Image/Coins", typeof(Text));
 		SkipStageHandler skip = GameObject.Find("CanvasTransition/PopupSkipStage").AddComponent<SkipStageHandler>();
 		EngineLoop.Step(Frame);
 		return skip;
