@@ -262,6 +262,7 @@ public class EnemyAIScoutRun : EnemyAIBase
 		playAnimation("Hit");
 
 		_didActivate = true;
+		if (_lastTarget == null) return;
 
 		float dSign = Mathf.Sign(_walkSpeed);
 		float aSign = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
@@ -274,6 +275,7 @@ public class EnemyAIScoutRun : EnemyAIBase
 	protected void EntityOnShieldDamage(Bullet bullet)
 	{
 		_didActivate = true;
+		if (_lastTarget == null) return;
 
 		float dSign = Mathf.Sign(_walkSpeed);
 		float aSign = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
