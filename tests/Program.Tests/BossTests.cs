@@ -21,7 +21,6 @@ public class BossTests
 		UnityEngine.Random.InitState(3);
 		SaveManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
-		typeof(Entity).GetField("PRD_N", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1);
 		GameManager.Instance.Mode = GameMode.BOSSRUSH;
 
 		// The boss scene's objects that the boss, its bar and its death drops look up.

@@ -34,8 +34,6 @@ public class CampaignFlowTests
 		SagaMapManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
 		DialogManager.Instance.Destroy();
-		// GameEventManager's routine host does not survive a restart: a new manager, as after one.
-		typeof(GameEventManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		// No daily story popup holds up the level's end.
 		DailyManager.Instance.DidDailyStory = 2;
 	}

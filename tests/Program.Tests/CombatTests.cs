@@ -26,11 +26,6 @@ public class CombatTests
 		SaveManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
 		beforeRun?.Invoke();
-		// A program start: the enemies' shared power-up drop streak (Entity.PRD_N) starts at 1, and
-		// GameEventManager (no SelfDestruct) is built anew with a live routine host.
-		const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
-		typeof(Entity).GetField("PRD_N", statics).SetValue(null, 1);
-		typeof(GameEventManager).GetField("_instance", statics).SetValue(null, null);
 
 		// Seeded before the new GameManager draws its first tile set, so a run does not depend on
 		// the tests before it.

@@ -69,8 +69,8 @@ public class LocalizationTests
 			// The choice and the progress survive a restart.
 			SaveManager.Instance.SelfDestruct();
 			EngineLoop.Reset();
-			Assert.Equal("Russian", LocalizableText.getCurrentLanguage());
 			Assert.Equal("Танк", SaveManager.Instance.CharData[3].name);
+			Assert.Equal("Russian", LocalizableText.getCurrentLanguage());
 			Assert.True(SaveManager.Instance.GetUnitUnlocked(3));
 			Assert.Equal(1, SaveManager.Instance.GetUpgradeForUnit(3, 1));
 		}

@@ -21,9 +21,6 @@ public class RulesPlayTests
 		UnityEngine.Random.InitState(seed);
 		SaveManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
-		const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
-		typeof(Entity).GetField("PRD_N", statics).SetValue(null, 1);
-		typeof(GameEventManager).GetField("_instance", statics).SetValue(null, null);
 	}
 
 	/// <summary>A rescued ally joins the hero's party as PowerUpScreenHandler.selectPower does it.</summary>

@@ -186,8 +186,6 @@ public class ShopTests
 			EngineLoop.Reset();
 			SaveManager.Instance.SelfDestruct();
 			SagaMapManager.Instance.SelfDestruct();
-			// A restart makes a new IAPManager, with no restore done.
-			typeof(IAPManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";

@@ -123,22 +123,13 @@ public class StoryTests
 		Start("leveldialog");
 		DialogScene();
 		EngineLoop.Step(1f / 60f);
-		try
-		{
-			GameEventManager.Instance.AddCampaignDialog(2, 5);
-			EngineLoop.Run(0.5f);
-			DialogBoxHandler dialog = Assert.Single(Dialogs());
-			Assert.True(dialog.gameObject.activeSelf);
-			Assert.Equal("Sector 2, level 5. Find the exit!\n", Shown(dialog));
-			EngineLoop.Run(6f);
-			Assert.Empty(Dialogs());
-		}
-		finally
-		{
-			// GameEventManager has no SelfDestruct and its routine host does not survive a restart
-			// (EngineLoop.Reset): the tests after this one get a new manager, as after a real restart.
-			typeof(GameEventManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
+		GameEventManager.Instance.AddCampaignDialog(2, 5);
+		EngineLoop.Run(0.5f);
+		DialogBoxHandler dialog = Assert.Single(Dialogs());
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal("Sector 2, level 5. Find the exit!\n", Shown(dialog));
+		EngineLoop.Run(6f);
+		Assert.Empty(Dialogs());
 	}
 
 	[Fact]
