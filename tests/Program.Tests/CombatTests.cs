@@ -71,7 +71,7 @@ public class CombatTests
 	/// The level scene's canvases that the stage-clear sequence (GameEventManager.ExitStage), the
 	/// pause handler and the rescue popup (PowerUpScreenHandler) look up.
 	/// </summary>
-	static void BuildLevelUi()
+	internal static void BuildLevelUi()
 	{
 		ShopTests.Ui("CanvasTransition", typeof(Canvas));
 		ShopTests.Ui("CanvasTransition/LoadingFade", typeof(Image));

@@ -359,23 +359,7 @@ public class RulesSaveTests
 		floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
 		floor.transform.position = new Vector3(0f, -1f, 0f);
 		ShopTests.Ui("CanvasUI/HitFlash", typeof(Image));
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
-		foreach (string popup in new[] { "GameOverPopup", "PostStoryPopup", "PreAchievements" })
-			ShopTests.Ui("CanvasTransition/Popup/" + popup);
-		ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/SelectionCancel", typeof(Button));
-		for (int i = 1; i <= 3; i++)
-		{
-			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i, typeof(Button));
-			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Image", typeof(Image));
-			ShopTests.Ui("CanvasTransition/Popup/PowerUpPopup/Selection" + i + "/Text", typeof(Text));
-		}
-		ShopTests.Ui("CanvasGamepad/Joy");
-		ShopTests.Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
-		ShopTests.Ui("CanvasUI", typeof(Canvas), typeof(GamePauseHandler));
-		EngineLoop.Step(Frame);
-		ShopTests.Ui("CanvasUI", typeof(PowerUpScreenHandler));
-		ShopTests.Ui("CanvasTransition/Popup").SetActive(false);
+		CombatTests.BuildLevelUi();
 
 		GameObject hero = GameManager.Instance.CreateAlien(0);
 		hero.transform.SetParent(stage.transform);
