@@ -7,38 +7,21 @@ using Xunit;
 
 /// <summary>
 /// The jobs "achievements" (progress counted as the game reports it, unlocked and paid once at a
-/// tier, kept across a restart) and "game-service sign-in" (signed out until the player signs in;
+/// tier, kept across a restart, shown in the achievements list) and "game-service sign-in" (signed out until the player signs in;
 /// only then does progress reach the service).
 /// </summary>
 public class AchievementTests
 {
 	/// <summary>A (re)start of the program on the given prefs folder: the achievements are read
-	/// anew from the saved progress.</summary>
+	/// anew from the saved progress. Its notices pop up on a level's CanvasUI (every caller that
+	/// counts progress is level play; menus have no CanvasUI), so a level scene is built.</summary>
 	static void Start(string folder)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
 		EngineLoop.Reset();
 		SaveManager.Instance.SelfDestruct();
 		AchievementManager.Instance.init();
-		BuildCanvasUI();
-	}
-
-	/// <summary>The level scene's UI canvas with the achievement notice and the unlocked banner.</summary>
-	static void BuildCanvasUI()
-	{
-		GameObject canvasUI = new GameObject("CanvasUI");
-		canvasUI.AddComponent<Canvas>();
-		GameObject notif = new GameObject("AchievementNotif");
-		notif.AddComponent<RectTransform>();
-		notif.transform.SetParent(canvasUI.transform, false);
-		foreach (string text in new[] { "Name", "Description", "Coins", "Progress" })
-			new GameObject(text).AddComponent<Text>().transform.SetParent(notif.transform, false);
-		foreach (string image in new[] { "Icon", "Bar", "CoinsBG" })
-			new GameObject(image).AddComponent<Image>().transform.SetParent(notif.transform, false);
-		notif.SetActive(false);
-		GameObject unlocked = new GameObject("AchievementUnlocked");
-		unlocked.transform.SetParent(canvasUI.transform, false);
-		unlocked.SetActive(false);
+		CombatTests.BuildLevel(false);
 	}
 
 	static string Shown(string child)
@@ -87,6 +70,26 @@ public class AchievementTests
 		Assert.Equal(250 + 500, SaveManager.Instance.GetCoins());
 		Start(folder);
 		Assert.Equal(301, AchievementManager.Instance.GetAchievements()[kills].progress);
+	}
+
+	[Fact]
+	public void ListShowsTheMostAdvancedFirstWithNameAndProgress()
+	{
+		Start(Path.Combine(Path.GetTempPath(), "achiev-list-" + Guid.NewGuid().ToString("N")));
+		Report(AchievementManager.ACHIEVEMENT_ELIMINATE, 20);
+
+		// The achievements list (AchievementLoader on its scroll view) sorted by progress: three
+		// slots (UI/AchievementSlot), the 20 kills first.
+		GameObject list = ShopTests.Ui("Canvas/Achievements/Scroll View", typeof(ScrollRect), typeof(ScrollFilmLayer));
+		Transform content = ShopTests.Ui("Canvas/Achievements/Scroll View/Viewport/Content").transform;
+		list.AddComponent<AchievementLoader>().SortingType = 1;
+		EngineLoop.Run(0.1f);
+		Assert.Equal(3, content.childCount);
+		Transform slot = content.GetChild(0);
+		Assert.Equal("Eliminator", slot.Find("Name").GetComponent<Text>().text);
+		Assert.Equal("20/150", slot.Find("Progress").GetComponent<Text>().text);
+		Assert.Equal("250", slot.Find("Coins").GetComponent<Text>().text);
+		Assert.Equal(20f / 150f, slot.Find("Bar").localScale.x, 3);
 	}
 
 	[Fact]

@@ -12,28 +12,16 @@ using Xunit;
 /// until BossRoomLock locks the room on the hero's entry and spawns it; its weapons then fire at
 /// the hero on the frame loop, and its death (Entity.TakeDamage) leaves BossDeathDrops' coins, a
 /// boss kill and a wreck, and the room unlocks. Also: a minion a boss calls in keeps the room
-/// locked after the boss's death, and the phases switch on each boss's other weapons.
+/// locked after the boss's death, the phases switch on each boss's other weapons, and the
+/// hunter's phase-3 minion fires the shotgun it is given.
 /// </summary>
 public class BossRushTests
 {
-	/// <summary>Runs the frames and returns the exceptions the engine logged meanwhile.</summary>
-	static string[] LoggedExceptions(Action frames)
-	{
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { frames(); }
-		finally { Console.SetOut(original); }
-		string[] lines = log.ToString().Split('\n');
-		return lines.Select((l, n) => (l, n)).Where(x => x.l.StartsWith("Exception: "))
-			.Select(x => string.Join("\n", lines.Skip(x.n).Take(4))).ToArray();
-	}
-
 	/// <summary>
 	/// The boss scene's pregenerated boss room, away from the generated chain: an arena whose local
 	/// frame has the room's centre at (28, 5), the bosses' default RoomCenter; a floor; the boss
 	/// loaded from <paramref name="path"/> into the arena; a BossRoomLock over the room holding
-	/// it; and the canvases the lock and the boss bar look up. Returns the room.
+	/// it. Returns the room.
 	/// </summary>
 	static BossRoomLock BuildBossRoom(string path, Vector3 bossAt, out GameObject boss)
 	{
@@ -58,12 +46,6 @@ public class BossRushTests
 		ledge.transform.SetParent(arena.transform);
 		ledge.transform.localPosition = new Vector3(31f, 1.5f, 0f);
 		ledge.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
-
-		ShopTests.Ui("CanvasTransition/Warning/Image", typeof(Image));
-		ShopTests.Ui("CanvasUI/BossLife/Window/HP", typeof(Image));
-		ShopTests.Ui("CanvasUI/BossLife/Window/SH", typeof(Image));
-		ShopTests.Ui("CanvasUI/BossLife/Window/Name", typeof(Text));
-		ShopTests.Ui("CanvasUI/BossLife", typeof(BossLifeHandler));
 
 		boss = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
 		boss.name = path.Substring(path.LastIndexOf('/') + 1);
@@ -90,7 +72,7 @@ public class BossRushTests
 
 		BossRoomLock roomLock = BuildBossRoom(path, bossAt, out boss);
 		GameObject bossLife = GameObject.Find("CanvasUI").transform.Find("BossLife").gameObject;
-		string[] errors = LoggedExceptions(() => EngineLoop.Step(0.02f));
+		string[] errors = UnitWeaponTests.LoggedExceptions(() => EngineLoop.Step(0.02f));
 		Assert.True(errors.Length == 0, path + ": " + string.Join("\n", errors));
 		// Hidden until the lock spawns it.
 		Assert.False(boss.activeSelf);
@@ -100,7 +82,7 @@ public class BossRushTests
 		// effect and the boss follow 5.5 s later.
 		hero.transform.position = roomLock.transform.position + new Vector3(3f, -2.3f, 0f);
 		Camera.main.transform.position = hero.transform.position + new Vector3(0f, 0f, -10f);
-		errors = LoggedExceptions(() => EngineLoop.Run(9.5f));
+		errors = UnitWeaponTests.LoggedExceptions(() => EngineLoop.Run(9.5f));
 		Assert.True(errors.Length == 0, path + ": " + string.Join("\n", errors));
 		Assert.True(boss.activeSelf, path);
 		Assert.True(bossLife.activeSelf, path);
@@ -123,7 +105,7 @@ public class BossRushTests
 
 			// Five seconds of fight: the boss's weapons fire at the hero.
 			bool sawBullet = false;
-			string[] errors = LoggedExceptions(() =>
+			string[] errors = UnitWeaponTests.LoggedExceptions(() =>
 			{
 				for (int i = 0; i < 250; i++)
 				{
@@ -140,7 +122,7 @@ public class BossRushTests
 			int rate = GameManager.Instance.CoinSpawnRate(boss.transform.position);
 			int coinsBefore = UnityEngine.Object.FindObjectsOfType<PickUpCoin>().Sum(c => c.Value);
 			int powerUpsBefore = UnityEngine.Object.FindObjectsOfType<PickupPowerup>().Length;
-			errors = LoggedExceptions(() =>
+			errors = UnitWeaponTests.LoggedExceptions(() =>
 			{
 				life.TakeDamage(100000, ShootBase.CreateDummy(hero), hero);
 				Assert.True(life.IsDead(), path);
@@ -173,7 +155,7 @@ public class BossRushTests
 
 		// Below 13/15 of its health the drone enters phase 2 and, 0.6 s on, calls an alarm laser
 		// into the room.
-		string[] errors = LoggedExceptions(() =>
+		string[] errors = UnitWeaponTests.LoggedExceptions(() =>
 		{
 			life.TakeDamage(life.GetMaxHealth() / 5, ShootBase.CreateDummy(hero), hero);
 			Assert.Equal(2, phases.Phase);
@@ -185,7 +167,7 @@ public class BossRushTests
 		Assert.Equal(-1f, minion.GetComponent<Entity>().timeOut);
 
 		// The boss dies, but the room stays locked (the boss bar up) while the minion lives.
-		errors = LoggedExceptions(() =>
+		errors = UnitWeaponTests.LoggedExceptions(() =>
 		{
 			life.TakeDamage(100000, ShootBase.CreateDummy(hero), hero);
 			EngineLoop.Run(5f);
@@ -211,7 +193,7 @@ public class BossRushTests
 	{
 		FieldInfo shooter = typeof(Bullet).GetField("_shoot", BindingFlags.NonPublic | BindingFlags.Instance);
 		foreach (var (path, bossAt, down, weapons) in new[] {
-			("Enemies/Bosses/Drone", new Vector3(36f, 1f, 0f), new[] { 0.8f, 0.7f, 0.5f }, new[] { "DroneBossAllDir" }),
+			("Enemies/Bosses/Drone", new Vector3(36f, 1f, 0f), new[] { 0.8f, 0.7f, 0.5f, 0.3f }, new[] { "DroneBossAllDir" }),
 			("Enemies/Bosses/Gunship", new Vector3(36f, 1f, 0f), new[] { 0.8f }, new[] { "GunshipBossHMissiles" }),
 			("Enemies/Bosses/Hunter", new Vector3(24f, 2.5f, 0f), new[] { 0.8f, 0.7f, 0.5f, 0.3f }, new[] { "HunterBossSMissiles" }),
 			("Enemies/Bosses/Mech", new Vector3(24f, 0.6f, 0f), new[] { 0.8f, 0.7f, 0.5f, 0.3f, 0.15f }, new[] { "MechBossRockets", "MechBossVMissiles" }) })
@@ -219,7 +201,7 @@ public class BossRushTests
 			EnterBossRoom(path, bossAt, out GameObject boss, out GameObject hero);
 			Entity life = boss.GetComponent<Entity>();
 			var fired = new System.Collections.Generic.HashSet<string>();
-			string[] errors = LoggedExceptions(() =>
+			string[] errors = UnitWeaponTests.LoggedExceptions(() =>
 			{
 				foreach (float fraction in down)
 				{
@@ -236,6 +218,38 @@ public class BossRushTests
 			Assert.True(errors.Length == 0, path + ": " + string.Join("\n", errors));
 			foreach (string weapon in weapons)
 				Assert.True(fired.Contains(weapon), path + " " + weapon);
+			// The drone's fourth phase switches on its beam, an ObstacleLaser that cycles on its own.
+			if (path.EndsWith("Drone"))
+				Assert.True(boss.transform.Find("LaserVariable").gameObject.activeSelf && boss.transform.Find("LaserVariable/Beam").localScale.x > 0f);
 		}
+	}
+
+	[Fact]
+	public void HuntersPhaseThreeMinionFiresItsShotgun()
+	{
+		EnterBossRoom("Enemies/Bosses/Hunter", new Vector3(24f, 2.5f, 0f), out GameObject boss, out GameObject hero);
+		Entity life = boss.GetComponent<Entity>();
+
+		// One hit to 7/10 of its health crosses 13/15 and 11/15: phase 3, and 0.6 s later minions
+		// with the shotgun (HunterBossPhases.summonHunter), which the hero then stands beside.
+		life.TakeDamage(life.GetHealth() - (int)(life.GetMaxHealth() * 0.7f), ShootBase.CreateDummy(hero), hero);
+		Assert.Equal(3, boss.GetComponent<HunterBossPhases>().Phase);
+		EngineLoop.Run(1f);
+		GameObject minion = UnityEngine.Object.FindObjectsOfType<XMaleBossShotgun>().First().gameObject;
+		hero.transform.position = minion.transform.position + new Vector3(3f, 0f, 0f);
+		Camera.main.transform.position = hero.transform.position + new Vector3(0f, 0f, -10f);
+
+		// Each shot stops the minion's AI, marks the hero's spot and blasts it a second later.
+		bool blasted = false;
+		string[] errors = UnitWeaponTests.LoggedExceptions(() =>
+		{
+			for (int i = 0; i < 200; i++)
+			{
+				EngineLoop.Step(0.02f);
+				blasted |= GameObject.Find("EnergyBlastParticle") != null;
+			}
+		});
+		Assert.True(errors.Length == 0, string.Join("\n", errors));
+		Assert.True(blasted);
 	}
 }

@@ -23,26 +23,11 @@ public class BossTests
 		GameManager.Instance.SelfDestruct();
 		GameManager.Instance.Mode = GameMode.BOSSRUSH;
 
-		// The boss scene's objects that the boss, its bar and its death drops look up.
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraTarget>();
-		camera.AddComponent<AudioManager>();
-		camera.transform.position = new Vector3(28f, 3f, -10f);
-		GameObject stage = new GameObject("GameStage");
-		GameObject canvasUI = new GameObject("CanvasUI");
-		canvasUI.AddComponent<Canvas>();
-		new GameObject("HitFlash").AddComponent<Image>().transform.SetParent(canvasUI.transform);
-		new GameObject("Coins").AddComponent<Text>().transform.SetParent(canvasUI.transform);
-		GameObject bossLife = new GameObject("BossLife");
-		bossLife.transform.SetParent(canvasUI.transform);
-		GameObject window = new GameObject("Window");
-		window.transform.SetParent(bossLife.transform);
-		new GameObject("HP").AddComponent<Image>().transform.SetParent(window.transform);
-		new GameObject("SH").AddComponent<Image>().transform.SetParent(window.transform);
-		new GameObject("Name").AddComponent<Text>().transform.SetParent(window.transform);
-		bossLife.AddComponent<BossLifeHandler>();
+		// The boss scene, with the boss bar in its in-game canvas.
+		GameObject stage = CombatTests.BuildLevel(false);
+		Camera.main.transform.position = new Vector3(28f, 3f, -10f);
+		GameObject bossLife = GameObject.Find("CanvasUI/BossLife");
+		Transform window = bossLife.transform.Find("Window");
 		// The arena: a room (for Entity's in-room check) with a floor.
 		GameObject room = new GameObject("Room");
 		room.layer = LayerMask.NameToLayer("Rooms");
@@ -87,8 +72,8 @@ public class BossTests
 		life.TakeDamage(30, ShootBase.CreateDummy(hitter), hitter);
 		EngineLoop.Step(0.02f);
 		Assert.True(bossLife.activeSelf);
-		Assert.Equal("X-Male", window.transform.Find("Name").GetComponent<Text>().text);
-		Assert.Equal(0.9f, window.transform.Find("HP").localScale.x, 3);
+		Assert.Equal("X-Male", window.Find("Name").GetComponent<Text>().text);
+		Assert.Equal(0.9f, window.Find("HP").localScale.x, 3);
 		Assert.Null(boss.transform.Find("EntityLife"));
 		Assert.Equal(1, phases.Phase);
 

@@ -38,7 +38,7 @@ public class CampaignFlowTests
 		DailyManager.Instance.DidDailyStory = 2;
 	}
 
-	/// <summary>The shared objects of a scene: camera, selector, dialog canvas and a working
+	/// <summary>The shared objects of a menu scene: camera, selector, dialog canvas and a working
 	/// loading transition.</summary>
 	static void Common()
 	{
@@ -81,41 +81,13 @@ public class CampaignFlowTests
 		return map.transform.Find("Levels/Level" + level).GetComponent<Button>().interactable;
 	}
 
-	/// <summary>A level scene: a fixed one's entrance on a floor, its exit door (or, with
-	/// <paramref name="generated"/>, the room generator), the in-game canvas with the pause and
-	/// end-of-level popups. Returns the stage.</summary>
+	/// <summary>A level scene (CombatTests.BuildLevel) with a fixed one's entrance on a floor and
+	/// its exit door, or, with <paramref name="generated"/>, the room generator. Returns the stage.</summary>
 	static GameObject BuildLevel(bool generated = false)
 	{
-		Common();
-		GameObject camera = GameObject.Find("Main Camera");
-		camera.AddComponent<CameraTarget>();
-		GameObject stage = new GameObject("GameStage");
-		if (generated)
-			camera.AddComponent<RoomManager>();
-		else
+		GameObject stage = CombatTests.BuildLevel(generated);
+		if (!generated)
 			FixedRoom(stage);
-		ShopTests.Ui("Backgrounds/InnerArea");
-		ShopTests.Ui("Backgrounds/OuterArea");
-
-		ShopTests.Ui("CanvasUI", typeof(Canvas));
-		ShopTests.Ui("CanvasUI/LVL", typeof(Text));
-		ShopTests.Ui("CanvasUI/Coins", typeof(Text));
-		ShopTests.Ui("CanvasUI/HitFlash", typeof(Image));
-		ShopTests.Ui("CanvasUI/Locators");
-		ShopTests.Ui("CanvasUI/Power List/Text");
-		ShopTests.Ui("CanvasUI/Power List", typeof(PowerListHandler));
-		ShopTests.Ui("CanvasTransition/Clear", typeof(Image));
-		foreach (string panel in new[] { "PowerUpPopup", "PausePopup", "GameOverPopup", "PostStoryPopup", "PreAchievements" })
-			ShopTests.Ui("CanvasTransition/Popup/" + panel);
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
-		foreach (string part in new[] { "1", "2", "3", "Bonus", "Score/Level", "Score/Coins", "Best/Level", "Best/Coins", "Quit", "Restart", "Next", "Share", "Replay", "1/Text", "2/Text", "3/Text", "Bonus/Text" })
-			ShopTests.Ui("CanvasTransition/Popup/PostStoryPopup/" + part, typeof(Image), typeof(Text));
-		ShopTests.Ui("CanvasGamepad/Joy");
-		ShopTests.Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
-		ShopTests.Ui("CanvasTransition/Popup").SetActive(false);
-		ShopTests.Ui("CanvasUI", typeof(GamePauseHandler), typeof(PostStoryHandler), typeof(GameOverHandler));
-		EngineLoop.Step(Frame);
 		return stage;
 	}
 

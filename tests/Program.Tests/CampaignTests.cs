@@ -20,13 +20,8 @@ public class CampaignTests
 		SagaMapManager.Instance.SelfDestruct();
 		GameManager.Instance.SelfDestruct();
 
-		// The level scene's objects that the sector-end movie (GameEventManager.StoryUnlockAlien) uses.
-		new GameObject("CanvasTransition").AddComponent<Canvas>();
-		new GameObject("CanvasUI").AddComponent<Canvas>();
-		new GameObject("GameStage");
-		GameObject backgrounds = new GameObject("Backgrounds");
-		new GameObject("InnerArea").transform.SetParent(backgrounds.transform);
-		new GameObject("OuterArea").transform.SetParent(backgrounds.transform);
+		// The level scene, whose objects the sector-end movie (GameEventManager.StoryUnlockAlien) uses.
+		CombatTests.BuildLevel(false);
 
 		Assert.False(SagaMapManager.Instance.Sectors[1].unlocked);
 		Assert.False(SagaMapManager.Instance.Sectors[1].levels[0].unlocked);

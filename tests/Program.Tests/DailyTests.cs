@@ -27,7 +27,7 @@ public class DailyTests
 
 	/// <summary>What a scene holds for the popups: the main camera's UISceneHandler, the popup
 	/// canvas and the coin counter.</summary>
-	static void BuildScene()
+	internal static void BuildScene()
 	{
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
@@ -42,7 +42,7 @@ public class DailyTests
 
 	/// <summary>The Daily screen: its handler, the last-online text and the two buttons with
 	/// notice icons.</summary>
-	static void OpenDailyScreen()
+	internal static DailyScreenHandler OpenDailyScreen()
 	{
 		GameObject screen = new GameObject("Daily");
 		screen.AddComponent<RectTransform>();
@@ -55,8 +55,9 @@ public class DailyTests
 			b.AddComponent<NotifIconHandler>();
 			b.transform.SetParent(screen.transform, false);
 		}
-		screen.AddComponent<DailyScreenHandler>();
+		DailyScreenHandler handler = screen.AddComponent<DailyScreenHandler>();
 		EngineLoop.Run(0.5f);
+		return handler;
 	}
 
 	/// <summary>The day key as the previous day's check left it.</summary>

@@ -10,19 +10,6 @@ using Xunit;
 /// </summary>
 public class EnemyTierTests
 {
-	/// <summary>Runs the frames and returns the exceptions the engine logged meanwhile.</summary>
-	static string[] LoggedExceptions(Action frames)
-	{
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { frames(); }
-		finally { Console.SetOut(original); }
-		string[] lines = log.ToString().Split('\n');
-		return lines.Select((l, n) => (l, n)).Where(x => x.l.StartsWith("Exception: "))
-			.Select(x => string.Join("\n", lines.Skip(x.n).Take(6))).ToArray();
-	}
-
 	/// <summary>
 	/// Brings the enemy at <paramref name="path"/> into the hero's room as
 	/// RoomBehaviour.teleportEnemy does, told the room's player as its target.
@@ -60,7 +47,7 @@ public class EnemyTierTests
 			GameObject enemy = null;
 			Entity life = null;
 			bool shotAtHero = false;
-			string[] errors = LoggedExceptions(() =>
+			string[] errors = UnitWeaponTests.LoggedExceptions(() =>
 			{
 				// The room's own spawns come in; then the enemy joins beside the hero and fights.
 				EngineLoop.Run(1f);

@@ -35,7 +35,7 @@ public class ModeTests
 		return handler;
 	}
 
-	/// <summary>The loading transition every scene has: two doors and the loading panel.</summary>
+	/// <summary>The menu scene's loading transition: two doors and the loading panel.</summary>
 	static GameObject CanvasTransition()
 	{
 		GameObject canvas = new GameObject("CanvasTransition");
@@ -134,12 +134,8 @@ public class ModeTests
 		Assert.InRange(gm.TileSet, 1, 5);
 
 		// The arena's objects that the wave manager uses; with no spawners every wave is cleared.
-		CanvasTransition();
-		GameObject canvasUI = new GameObject("CanvasUI");
-		GameObject lvl = new GameObject("LVL");
-		Text lvlText = lvl.AddComponent<Text>();
-		lvl.transform.SetParent(canvasUI.transform, false);
-		GameObject stage = new GameObject("GameStage");
+		GameObject stage = CombatTests.BuildLevel(false);
+		Text lvlText = GameObject.Find("CanvasUI/LVL").GetComponent<Text>();
 		new GameObject("Objects").transform.SetParent(stage.transform, false);
 		GameObject entrance = new GameObject("Entrance");
 		entrance.transform.SetParent(stage.transform, false);

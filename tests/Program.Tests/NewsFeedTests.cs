@@ -9,8 +9,9 @@ using Xunit;
 /// <summary>
 /// The job "news feed and house ad": NewsFeedDownloader and CustomAd fetch their manifest and images
 /// through WWW from their server (here a local folder, through UNITY_URL_REDIRECT) into the
-/// persistent data folder; NewsFeedLoader and CustomAd show what was kept, also when the server
-/// cannot be reached, and CustomAd falls back to the built-in list GalsavelAds/addata.
+/// persistent data folder; the news popup (NewsFeed/PopupNewsFeed, which the main menu opens after
+/// an update and the Daily screen's News button) and CustomAd show what was kept, also when the
+/// server cannot be reached, and CustomAd falls back to the built-in list GalsavelAds/addata.
 /// </summary>
 public class NewsFeedTests
 {
@@ -59,27 +60,32 @@ public class NewsFeedTests
 		Assert.True(done());
 	}
 
-	/// <summary>The news popup's scroll view, as NewsFeedLoader and ScrollFilmLayer look it up.</summary>
-	static GameObject NewsView()
+	/// <summary>The list of the news popup that is open, once NewsFeedLoader has filled it.</summary>
+	static GameObject NewsList()
 	{
-		GameObject view = new GameObject("Scroll View");
-		view.AddComponent<RectTransform>();
-		GameObject viewport = new GameObject("Viewport");
-		viewport.AddComponent<RectTransform>();
-		viewport.transform.SetParent(view.transform, false);
-		GameObject content = new GameObject("Content");
-		content.AddComponent<RectTransform>();
-		content.transform.SetParent(viewport.transform, false);
-		GameObject links = new GameObject("Links");
-		links.AddComponent<RectTransform>();
-		links.transform.SetParent(content.transform, false);
-		view.AddComponent<ScrollRect>();
-		view.AddComponent<ScrollFilmLayer>().DrawImmediately = false;
-		view.AddComponent<NewsFeedLoader>();
+		GameObject content = GameObject.Find("CanvasTransition/PopupNewsFeed(Clone)/Image/Scroll View/Viewport/Content");
 		EngineLoop.Step(1f / 60f);
 		Assert.False(content.activeSelf);
 		StepUntil(() => content.activeSelf);
 		return content;
+	}
+
+	/// <summary>The main menu (MainMenuAnimator with the parts it animates) a second after it
+	/// starts, its house ad shown less than an hour ago so that it stays hidden.</summary>
+	static void OpenMainMenu()
+	{
+		ShopTests.StartMenu(null);
+		foreach (string part in new[] { "Left/Story", "Left/Modes", "Left/Achievements", "Right/Tutorial", "Right/Activities", "Right/About",
+			"Center/Ehdi", "Center/Raffa", "Center/Queen", "Center/Lucy", "Center/Matta", "Center/Ballsy", "Center/Title", "Center/Boost" })
+			ShopTests.Ui("Canvas/Menu/" + part, typeof(Image));
+		ShopTests.Ui("Canvas/Menu/ActivitiesNotif", typeof(NotifIconHandler));
+		CustomAd ad = HouseAd();
+		ad.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+		ad.serverURL = "file://" + Path.Combine(Path.GetTempPath(), "no-ads-" + Guid.NewGuid().ToString("N")) + "/";
+		ad.showInterval = 60f;
+		PlayerPrefs.SetString(CustomAd.LASTSHOWN_KEY, DateTime.Now.ToString());
+		ShopTests.Ui("Canvas/Menu").AddComponent<MainMenuAnimator>();
+		EngineLoop.Run(1.1f);
 	}
 
 	static void AssertShowsNews(GameObject content)
@@ -144,23 +150,27 @@ public class NewsFeedTests
 				Assert.True(File.Exists(Path.Combine(data, image)), image);
 			Assert.Empty(Directory.GetFiles(data, "temp_*"));
 			Assert.True(NewsFeedDownloader.DidUpdateNews);
-			AssertShowsNews(NewsView());
 
-			// The menu's popup clears the flag; a restart that finds the same news fetches nothing
-			// and does not flag it again.
-			NewsFeedDownloader.DidUpdateNews = false;
+			// The main menu then pops the news up once and clears the flag.
+			OpenMainMenu();
+			Assert.False(NewsFeedDownloader.DidUpdateNews);
+			AssertShowsNews(NewsList());
+
+			// A restart that finds the same news fetches nothing and does not flag it again.
 			EngineLoop.Reset();
 			new GameObject("NewsFeed").AddComponent<NewsFeedDownloader>();
 			StepUntil(() => GameObject.Find("CustomNewsDownloader") == null);
 			Assert.False(NewsFeedDownloader.DidUpdateNews);
 
-			// With the server unreachable the kept news are still shown.
+			// With the server unreachable the kept news are still shown by the Daily screen's News.
 			Redirect(NewsServer, Path.Combine(server, "missing"));
 			EngineLoop.Reset();
 			new GameObject("NewsFeed").AddComponent<NewsFeedDownloader>();
 			EngineLoop.Run(0.5f);
 			Assert.Equal(manifest, File.ReadAllText(Path.Combine(data, "newsdata.json")));
-			AssertShowsNews(NewsView());
+			DailyTests.BuildScene();
+			DailyTests.OpenDailyScreen().DoNews();
+			AssertShowsNews(NewsList());
 		}
 		finally
 		{

@@ -49,15 +49,8 @@ public class RulesPlayTests
 	public void ShieldTakesHitsFirstAndRegenRefillsItBeforeHealth()
 	{
 		FreshStart(3);
-		// A level's objects that a unit's life looks up: the camera, the stage and a room to stand in.
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraTarget>();
-		camera.AddComponent<AudioManager>();
-		GameObject stage = new GameObject("GameStage");
-		GameObject canvasUI = new GameObject("CanvasUI");
-		new GameObject("HitFlash").AddComponent<Image>().transform.SetParent(canvasUI.transform);
+		// A level scene and a room to stand in.
+		GameObject stage = CombatTests.BuildLevel(false);
 		GameObject room = new GameObject("Room");
 		room.layer = LayerMask.NameToLayer("Rooms");
 		room.AddComponent<BoxCollider2D>().size = new Vector2(40f, 40f);
@@ -274,6 +267,10 @@ public class RulesPlayTests
 		Assert.True(heroLife.GetHealth() < heroLife.GetMaxHealth() && allyLife.GetHealth() < allyLife.GetMaxHealth());
 		int mods = AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_MODS].progress;
 		Take(Drop("asset_regen"));
+		// For its half second the HUD's power list shows the leader's regen, with its icon and text.
+		EngineLoop.Step(0.02f);
+		Transform icon = GameObject.Find("CanvasUI/Power List").transform.GetChild(1);
+		Assert.Equal(("asset_regen", "100"), (icon.Find("Icon").GetComponent<Image>().sprite.name, icon.Find("Ammo/Text").GetComponent<Text>().text));
 		EngineLoop.Run(0.6f);
 		Assert.Equal(heroLife.GetMaxHealth(), heroLife.GetHealth());
 		Assert.Equal(allyLife.GetMaxHealth(), allyLife.GetHealth());
@@ -308,8 +305,6 @@ public class RulesPlayTests
 		GameObject hero = CombatTests.StartEndlessRoom(1, 5);
 		GameManager gm = GameManager.Instance;
 		SaveManager save = SaveManager.Instance;
-		// The level's transition canvas, where the banked coins are shown (UISceneHandler.UpdateCoins).
-		new GameObject("CanvasTransition").AddComponent<Canvas>();
 
 		// The run's coins (GameManager.AddScore, as PickUpCoin calls it) are banked when it ends
 		// (OnGameOver, as the game-over popup calls it), with the last and best score and level.
@@ -335,11 +330,7 @@ public class RulesPlayTests
 		// The tutorial's coins are not banked.
 		UnityEngine.SceneManagement.SceneManager.LoadScene("AgentAliens/Tutorial");
 		EngineLoop.Step(0.02f);
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<UISceneHandler>();
-		new GameObject("CanvasTransition").AddComponent<Canvas>();
+		CombatTests.BuildLevel(false);
 		gm.AddScore(15);
 		gm.OnGameOver();
 		Assert.Equal(57, save.GetCoins());

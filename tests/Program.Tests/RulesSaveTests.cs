@@ -342,14 +342,14 @@ public class RulesSaveTests
 	}
 
 	/// <summary>
-	/// A level's canvases that the rescue popup (PowerUpScreenHandler) and the pause handler look
-	/// up, and the starter unit built by GameManager.CreateAlien in the stage; returns the unit.
+	/// A level scene with a room to stand in and the starter unit built by GameManager.CreateAlien
+	/// in the stage; returns the unit.
 	/// </summary>
 	static GameObject LevelWithHero()
 	{
-		GameObject camera = GameObject.Find("Main Camera");
-		camera.AddComponent<CameraTarget>();
-		GameObject stage = new GameObject("GameStage");
+		SceneManager.LoadScene("RandomMission");
+		EngineLoop.Step(Frame);
+		GameObject stage = CombatTests.BuildLevel(false);
 		// A room to stand in: its area (units outside every room die) and its floor.
 		GameObject room = new GameObject("Room");
 		room.layer = LayerMask.NameToLayer("Rooms");
@@ -358,8 +358,6 @@ public class RulesSaveTests
 		floor.layer = LayerMask.NameToLayer("Obstacles");
 		floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
 		floor.transform.position = new Vector3(0f, -1f, 0f);
-		ShopTests.Ui("CanvasUI/HitFlash", typeof(Image));
-		CombatTests.BuildLevelUi();
 
 		GameObject hero = GameManager.Instance.CreateAlien(0);
 		hero.transform.SetParent(stage.transform);

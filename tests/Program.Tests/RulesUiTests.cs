@@ -12,7 +12,8 @@ using Xunit;
 /// Rules of the UI and scene handlers: the first visit of the campaign map (intro movie, controls
 /// choice, tutorial), the end-of-level stars and their bonus (PostStoryHandler), the game-over
 /// popup that banks a run and keeps the best (GameOverHandler), the daily wheel (RoulleteAnimator),
-/// the half-hour free-coins button (AdHalfHour), continue tickets (PopupContinueHandler) and the pause of the stage (GamePauseHandler).
+/// the half-hour free-coins button (AdHalfHour), continue tickets (PopupContinueHandler), the pause of the stage (GamePauseHandler),
+/// the unit screen's portraits and unit tickets (CharacterScrollerHandler) and the rate popup (PopupRateHandler).
 /// </summary>
 public class RulesUiTests
 {
@@ -47,21 +48,41 @@ public class RulesUiTests
 		EngineLoop.Step(Frame);
 	}
 
-	/// <summary>A level's popup container and the pause handler's parts; the handler T on CanvasUI.</summary>
-	static T LevelPopups<T>(params string[] texts) where T : MonoBehaviour
+	/// <summary>A level scene of the given name, its UI made by RandomMissionUILoader as the level
+	/// builds it; returns the handler T on CanvasUI.</summary>
+	static T Level<T>(string name) where T : MonoBehaviour
 	{
-		foreach (string panel in new[] { "PowerUpPopup", "PausePopup", "GameOverPopup", "PostStoryPopup", "PreAchievements", "Ehdi", "Links" })
-			ShopTests.Ui("CanvasTransition/Popup/" + panel);
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Sound/Image", typeof(Image));
-		ShopTests.Ui("CanvasTransition/Popup/PausePopup/Image/Controls/Image", typeof(Image));
-		ShopTests.Ui("CanvasGamepad/Joy");
-		ShopTests.Ui("CanvasGamepad/Controls", typeof(VirtualPadHandler));
-		foreach (string text in texts)
-			ShopTests.Ui("CanvasTransition/Popup/" + text, typeof(Image), typeof(Text));
-		ShopTests.Ui("CanvasTransition/Popup").SetActive(false);
-		T handler = ShopTests.Ui("CanvasUI", typeof(Canvas), typeof(GamePauseHandler), typeof(T)).GetComponent<T>();
+		SceneManager.LoadScene(name);
 		EngineLoop.Step(Frame);
-		return handler;
+		CombatTests.BuildLevel(false);
+		return GameObject.Find("CanvasUI").GetComponent<T>();
+	}
+
+	/// <summary>The unit screen's scroller as its scene holds it, one portrait button per unit, with
+	/// the info panels, the hidden start popup and the back button it looks up.</summary>
+	static void UnitScreen(int units)
+	{
+		const string content = "Canvas/Character Scroller/Scroll View/Viewport/Content/";
+		GameObject view = ShopTests.Ui("Canvas/Character Scroller/Scroll View");
+		view.SetActive(false);
+		GameObject[] buttons = new GameObject[units];
+		for (int i = 0; i < units; i++)
+		{
+			buttons[i] = ShopTests.Ui(content + i, typeof(Image));
+			ShopTests.Ui(content + i + "/Image", typeof(Image));
+		}
+		ShopTests.Ui("Canvas/Character Info");
+		ShopTests.Ui("Canvas/Upgrade Info");
+		ShopTests.Ui("Canvas/Popup", typeof(SkipStageHandler)).SetActive(false);
+		ShopTests.Ui("Canvas/UIBackButton/Button", typeof(Button));
+		view.AddComponent<CharacterScrollerHandler>().CharButtons = buttons;
+		view.SetActive(true);
+		EngineLoop.Step(Frame);
+	}
+
+	static PopupRateHandler RatePopup()
+	{
+		return GameObject.Find("CanvasTransition").GetComponentInChildren<PopupRateHandler>(true);
 	}
 
 	static bool Logged(string ftueStep)
@@ -100,10 +121,8 @@ public class RulesUiTests
 	public void ThreeStarsPayTheSectorBonusOnceAndTheBestIsKept()
 	{
 		Begin("stars");
-		Scene("S2L4");
+		PostStoryHandler post = Level<PostStoryHandler>("S2L4");
 		DailyManager.Instance.DidDailyStory = 2;
-		string[] parts = { "1", "2", "3", "Bonus", "Score/Level", "Score/Coins", "Best/Level", "Best/Coins", "Quit", "Restart", "Next", "Share", "Replay" };
-		PostStoryHandler post = LevelPopups<PostStoryHandler>(parts.Select(p => "PostStoryPopup/" + p).Concat(new[] { "PostStoryPopup/1/Text", "PostStoryPopup/2/Text", "PostStoryPopup/3/Text", "PostStoryPopup/Bonus/Text" }).ToArray());
 		GameManager gm = GameManager.Instance;
 		gm.Mode = GameMode.CAMPAIGN;
 		gm.CurrentSector = 2;
@@ -133,9 +152,7 @@ public class RulesUiTests
 	public void GameOverBanksTheRunOnceAndKeepsTheBest()
 	{
 		Begin("gameover");
-		string[] texts = { "GameOverPopup/Score/Level", "GameOverPopup/Score/Coins", "GameOverPopup/Best/Level", "GameOverPopup/Best/Coins", "GameOverPopup/Restart", "GameOverPopup/Quit" };
-		Scene("RandomMission");
-		GameOverHandler over = LevelPopups<GameOverHandler>(texts);
+		GameOverHandler over = Level<GameOverHandler>("RandomMission");
 		GameManager gm = GameManager.Instance;
 		gm.Mode = GameMode.ENDLESS;
 		gm.CurrentLevel = 4;
@@ -148,8 +165,7 @@ public class RulesUiTests
 		Assert.Equal("000300", GameObject.Find("CanvasTransition/Popup/GameOverPopup/Best/Coins").GetComponent<Text>().text);
 
 		// A worse run later banks its coins but leaves the record.
-		Scene("RandomMission");
-		over = LevelPopups<GameOverHandler>(texts);
+		over = Level<GameOverHandler>("RandomMission");
 		gm.CurrentLevel = 2;
 		gm.SetCurrentScore(120);
 		over.OpenPopup(null);
@@ -286,9 +302,8 @@ public class RulesUiTests
 	public void PauseFreezesTheStageAndResumeWakesOnlyWhatItFroze()
 	{
 		Begin("pause");
-		Scene("RandomMission");
-		GamePauseHandler pause = LevelPopups<GamePauseHandler>();
-		GameObject stage = new GameObject("GameStage");
+		GamePauseHandler pause = Level<GamePauseHandler>("RandomMission");
+		GameObject stage = GameObject.Find("GameStage");
 		GameObject unit = new GameObject("Unit");
 		unit.transform.SetParent(stage.transform, false);
 		UpgradeSlotHandler idle = unit.AddComponent<UpgradeSlotHandler>();
@@ -314,5 +329,57 @@ public class RulesUiTests
 		Assert.True(idle.enabled);
 		Assert.False(off.enabled);
 		Assert.Equal(10f, mover.transform.position.x, 2);
+	}
+
+	[Fact]
+	public void AHeldUnitTicketShowsOnItsPortraitAndReturnStillStarts()
+	{
+		Begin("unitticket");
+		Scene("CharacterSelect");
+		GameManager.Instance.Mode = GameMode.CAMPAIGN;
+		// A ticket for the locked unit 2, won on the wheel.
+		DailyManager.Instance.RouletteReward(0, 2);
+		UnitScreen(3);
+		Transform content = GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content").transform;
+		Assert.Equal("x1", content.Find("2/Image/AlienTicket(Clone)").GetComponent<Text>().text);
+		Assert.NotNull(content.Find("1/?"));
+		Assert.Null(content.Find("0/Image/AlienTicket(Clone)"));
+
+		// Return (UIStart) starts the chosen unit's campaign: back to the map.
+		Input.Press(KeyCode.Return);
+		EngineLoop.Step(Frame);
+		Input.Release(KeyCode.Return);
+		EngineLoop.Run(1f);
+		Assert.Equal("MapScreen", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void RatePopupAsksAfterFifteenPlaysUntilRated()
+	{
+		Begin("rate");
+		SaveManager.Instance.SetRatingPlays(15);
+		Scene("CharacterSelect");
+		UnitScreen(1);
+		Assert.True(RatePopup().gameObject.activeSelf);
+		RatePopup().OnLater();
+		EngineLoop.Run(0.5f);
+		Assert.Null(RatePopup());
+		Assert.Equal((0, 1), (SaveManager.Instance.GetRatingPlays(), SaveManager.Instance.GetRatingPending()));
+
+		// The menu's Rate Us shows it whatever the count; Rate opens the store.
+		Scene("MainMenu");
+		Camera.main.GetComponent<UISceneHandler>().RateUsButton();
+		EngineLoop.Step(Frame);
+		RatePopup().OnRate();
+		EngineLoop.Run(0.5f);
+		Assert.Null(RatePopup());
+		Assert.Contains("http://play.google.com/store/apps/details?id=com.example.app", Application.OpenedURLs);
+		Assert.Equal(2, SaveManager.Instance.GetRatingPending());
+
+		// Once rated the unit screen does not ask again, however many plays follow.
+		SaveManager.Instance.SetRatingPlays(15);
+		Scene("CharacterSelect");
+		UnitScreen(1);
+		Assert.False(RatePopup().gameObject.activeSelf);
 	}
 }

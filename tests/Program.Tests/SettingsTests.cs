@@ -6,8 +6,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The job "settings": haptic feedback, sound, language and controls chosen in the settings are
-/// kept through SaveManager across a restart and change what the game does.
+/// The job "settings": haptic feedback, sound, language and controls chosen in the settings popup
+/// (opened by UISceneHandler.DoSettings) are kept through SaveManager across a restart and change
+/// what the game does.
 /// </summary>
 public class SettingsTests
 {
@@ -24,14 +25,15 @@ public class SettingsTests
 		return Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
 	}
 
-	/// <summary>A settings button: the script T on an object with an "Image" child.</summary>
-	static T Button<T>() where T : MonoBehaviour
+	/// <summary>The settings popup opened from the main menu's button (UISceneHandler.DoSettings):
+	/// the part at Image/path with its script T.</summary>
+	static T Setting<T>(string path) where T : MonoBehaviour
 	{
-		GameObject button = new GameObject(typeof(T).Name);
-		new GameObject("Image").AddComponent<Image>().transform.SetParent(button.transform, false);
-		T script = button.AddComponent<T>();
+		SceneManager.LoadScene("MainMenu");
 		EngineLoop.Step(0.02f);
-		return script;
+		ShopTests.StartMenu(null).DoSettings();
+		EngineLoop.Step(0.02f);
+		return GameObject.Find("CanvasTransition/PopupSettings(Clone)/Image/" + path).GetComponent<T>();
 	}
 
 	static string Icon(MonoBehaviour button)
@@ -44,8 +46,7 @@ public class SettingsTests
 	{
 		string folder = NewFolder();
 		Start(folder);
-		FeedbackManager.Instance.Initialize();
-		SettingsFeedback haptic = Button<SettingsFeedback>();
+		SettingsFeedback haptic = Setting<SettingsFeedback>("Horizontal/Feedback");
 		Assert.Equal("img_feedback_on", Icon(haptic));
 		FeedbackManager.Instance.NotifSuccess();
 		Assert.Contains("vibrate", AndroidJavaObject.Calls);
@@ -54,8 +55,7 @@ public class SettingsTests
 		Assert.Equal("img_feedback_off", Icon(haptic));
 
 		Start(folder);
-		FeedbackManager.Instance.Initialize();
-		Assert.Equal("img_feedback_off", Icon(Button<SettingsFeedback>()));
+		Assert.Equal("img_feedback_off", Icon(Setting<SettingsFeedback>("Horizontal/Feedback")));
 		FeedbackManager.Instance.NotifSuccess();
 		FeedbackManager.Instance.ImpactHeavy();
 		Assert.DoesNotContain("vibrate", AndroidJavaObject.Calls);
@@ -67,9 +67,7 @@ public class SettingsTests
 		string folder = NewFolder();
 		Start(folder);
 		AudioClip music = AudioClip.Create("bgm", 44100 * 60, 1, 44100, false);
-		new GameObject("AudioManager").AddComponent<AudioManager>();
-		EngineLoop.Step(0.02f);
-		SettingsAudio sound = Button<SettingsAudio>();
+		SettingsAudio sound = Setting<SettingsAudio>("Horizontal/Sound");
 		AudioManager.Instance.PlayBackground(music);
 		Assert.True(MusicPlaying());
 
@@ -79,11 +77,7 @@ public class SettingsTests
 
 		// After a restart the menu's music stays silent until sound is turned on again.
 		Start(folder);
-		SceneManager.LoadScene("MainMenu");
-		EngineLoop.Step(0.02f);
-		new GameObject("AudioManager").AddComponent<AudioManager>();
-		EngineLoop.Step(0.02f);
-		sound = Button<SettingsAudio>();
+		sound = Setting<SettingsAudio>("Horizontal/Sound");
 		Assert.Equal("img_audio_off", Icon(sound));
 		AudioManager.Instance.PlayBackground(music);
 		Assert.False(MusicPlaying());
@@ -106,16 +100,12 @@ public class SettingsTests
 	{
 		string folder = NewFolder();
 		Start(folder);
-		SceneManager.LoadScene("MainMenu");
-		EngineLoop.Step(0.02f);
+		LanguageListHandler handler = Setting<LanguageListHandler>("Language");
 		Assert.Equal("Rifle", Label("alien2_name").text);
 
-		// The settings' language list, its change event wired to the handler as in the scene.
-		GameObject list = new GameObject("LanguageList");
-		Dropdown dropdown = list.AddComponent<Dropdown>();
-		LanguageListHandler handler = list.AddComponent<LanguageListHandler>();
+		// The popup's language list, its change event wired to the handler as the editor wires it.
+		Dropdown dropdown = handler.GetComponent<Dropdown>();
 		dropdown.onValueChanged.AddListener(_ => handler.DoChangeLanguage());
-		EngineLoop.Step(0.02f);
 		Assert.Equal(0, dropdown.value);
 		dropdown.value = LocalizableText.Languages.IndexOf("Russian");
 		EngineLoop.Step(0.02f);
@@ -150,29 +140,17 @@ public class SettingsTests
 		SaveManager.Instance.SetGamepad(0);
 		Start(folder);
 		Assert.False(ShowsOnScreenPad());
-		Assert.Equal("img_touch_screen", Icon(Button<SettingsControls>()));
+		Assert.Equal("img_touch_screen", Icon(Setting<SettingsControls>("Horizontal/Controls")));
 	}
 
-	/// <summary>The level's pad canvas set up as GamePauseHandler does it: true when the on-screen
-	/// pad shows and the touch joystick is hidden.</summary>
+	/// <summary>A level's pad canvas as GamePauseHandler sets it up at the level's start: true when
+	/// the on-screen pad shows and the touch joystick is hidden.</summary>
 	static bool ShowsOnScreenPad()
 	{
-		GameObject transition = new GameObject("CanvasTransition");
-		Transform image = transition.transform;
-		foreach (string part in new[] { "Popup", "PausePopup", "Image", "Controls" })
-		{
-			GameObject child = new GameObject(part);
-			child.transform.SetParent(image, false);
-			image = child.transform;
-		}
-		new GameObject("Image").AddComponent<Image>().transform.SetParent(image, false);
-		GameObject gamepad = new GameObject("CanvasGamepad");
-		GameObject controls = new GameObject("Controls");
-		controls.transform.SetParent(gamepad.transform, false);
-		new GameObject("Joy").transform.SetParent(gamepad.transform, false);
-		controls.AddComponent<VirtualPadHandler>().Init();
-		bool onScreen = controls.activeSelf;
-		Assert.NotEqual(onScreen, gamepad.transform.Find("Joy").gameObject.activeSelf);
+		CombatTests.BuildLevel(false);
+		Transform gamepad = GameObject.Find("CanvasGamepad").transform;
+		bool onScreen = gamepad.Find("Controls").gameObject.activeSelf;
+		Assert.NotEqual(onScreen, gamepad.Find("Joy").gameObject.activeSelf);
 		return onScreen;
 	}
 }

@@ -7,8 +7,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The units' weapons: every unit in SaveManager.CharData is built by GameManager.CreateAlien with
-/// the weapon its data names, and the starter unit's EddieShoot hurts an enemy in an endless run.
+/// The units' weapons and moves: every unit in SaveManager.CharData is built by
+/// GameManager.CreateAlien with the weapon its data names, the starter unit's EddieShoot hurts an
+/// enemy in an endless run, the Cov and Goblyn weapons leave their growths and flames (Growth,
+/// FlameSpawn), and a held jump fires the jetpack of the hero and its allies (CharControl.DoJumpHold).
 /// </summary>
 public class UnitWeaponTests
 {
@@ -23,7 +25,7 @@ public class UnitWeaponTests
 	}
 
 	/// <summary>Runs the frames and returns the exceptions the engine logged meanwhile.</summary>
-	static string[] LoggedExceptions(Action frames)
+	internal static string[] LoggedExceptions(Action frames)
 	{
 		TextWriter original = Console.Out;
 		StringWriter log = new StringWriter();
@@ -107,5 +109,96 @@ public class UnitWeaponTests
 		Assert.True(sawBullet);
 		// One bolt: the blaster's 3 damage plus 2 per level.
 		Assert.Equal(full - 7, life.GetHealth() + life.GetShield());
+	}
+
+	/// <summary>
+	/// Starts a run with <paramref name="unit"/>, holds one of the room's enemies still in front of
+	/// the hero and steps until the weapon has left a <typeparamref name="T"/> in play.
+	/// </summary>
+	static T FirstLeftBy<T>(int unit, out ShootBase weapon, out Entity target) where T : Component
+	{
+		GameObject hero = CombatTests.StartEndlessRoom(unit, 5);
+		weapon = hero.GetComponent<ShootBase>();
+		EngineLoop.Run(1f);
+		GameObject enemy = GameObject.FindGameObjectsWithTag("Enemy").First();
+		target = enemy.GetComponent<Entity>();
+		enemy.transform.position = hero.transform.position + new Vector3(2.5f, 0.2f, 0f);
+		enemy.GetComponent<EnemyAIBase>().enabled = false;
+		enemy.GetComponent<CollisionControl2D>().setVelocityX(0f);
+		T left = null;
+		string[] errors = LoggedExceptions(() =>
+		{
+			for (int i = 0; i < 250 && left == null; i++)
+			{
+				EngineLoop.Step(0.02f);
+				left = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+			}
+		});
+		Assert.Empty(errors);
+		Assert.NotNull(left);
+		Assert.Equal(GameObject.Find("GameStage").transform, left.transform.parent);
+		return left;
+	}
+
+	[Fact]
+	public void CovBrickLeavesGrowthThatRisesAndFadesAway()
+	{
+		GrowPassive growth = FirstLeftBy<GrowPassive>((int)AttachColor.GROW, out ShootBase weapon, out Entity enemy);
+		// The brick that hit the enemy grew it (GrowShoot.OnUnitHit).
+		Assert.True(enemy.GetHealth() < enemy.GetMaxHealth());
+		Assert.Same(weapon, growth.Source);
+		// Shown by its delayed call, it is pushed up and falls back under gravity.
+		CollisionControl2D body = growth.GetComponent<CollisionControl2D>();
+		Assert.True(body.enabled);
+		Assert.True(body.GetVelocity().y > 0f);
+		Assert.True(body.UseGravity);
+		Assert.True(growth.GetComponent<BoxCollider2D>().isTrigger);
+		// It lasts the weapon's GrowthDuration (1.5 s without upgrades).
+		EngineLoop.Run(1.6f);
+		Assert.True(growth == null);
+	}
+
+	[Fact]
+	public void GoblynBounceLeavesFlameThatBurnsOut()
+	{
+		FlamePassive flame = FirstLeftBy<FlamePassive>((int)AttachColor.GOBLYN, out ShootBase weapon, out _);
+		Assert.Same(weapon, flame.Source);
+		Assert.True(flame.GetComponent<CollisionControl2D>().UseGravity);
+		Assert.True(flame.GetComponent<BoxCollider2D>().isTrigger);
+		// It burns for the weapon's FlameDuration (1.5 s without upgrades).
+		EngineLoop.Run(1.6f);
+		Assert.True(flame == null);
+	}
+
+	[Fact]
+	public void HeldJumpFiresOneJetTrailOnHeroAndAlly()
+	{
+		// Seed 12 puts a rescued unit in the run; touching it opens the rescue popup, whose ally
+		// choice joins the party (PowerUpScreenHandler.selectPower).
+		GameObject hero = CombatTests.StartEndlessRoom(1, 12);
+		hero.transform.position = UnityEngine.Object.FindObjectsOfType<PickUpSelection>().Single().transform.position;
+		EngineLoop.Run(0.5f);
+		string rescue = LocalizableText.getLocalTextAt("power_rescue");
+		Enumerable.Range(1, 3).Select(i => GameObject.Find("CanvasTransition/Popup/PowerUpPopup/Selection" + i))
+			.First(s => s.transform.Find("Text").GetComponent<Text>().text.StartsWith(rescue)).GetComponent<Button>().onClick.Invoke();
+		EngineLoop.Run(0.5f);
+		GameObject ally = Assert.Single(hero.GetComponent<CharControl>().CloneList);
+
+		// Held past 0.1 s, the jump lights one jetpack trail on the hero, and through cloneJumpHold
+		// one on the ally, drawn behind the characters.
+		Input.Press(KeyCode.Space);
+		string[] errors = LoggedExceptions(() => EngineLoop.Run(0.3f));
+		Assert.Empty(errors);
+		ParticleSystem[] trails = new[] { hero, ally }.Select(u => Assert.Single(u.transform.Cast<Transform>(), t => t.name == "PlayerJetTrail").GetComponent<ParticleSystem>()).ToArray();
+		Assert.All(trails, t => Assert.True(t.isPlaying));
+		Assert.All(trails, t => Assert.Equal(-10, t.GetComponent<Renderer>().sortingOrder));
+
+		// Let go, the trails are left behind with their emission off and are gone a second later.
+		Input.Release(KeyCode.Space);
+		EngineLoop.Step(0.02f);
+		Assert.All(trails, t => Assert.Null(t.transform.parent));
+		Assert.All(trails, t => Assert.False(t.emission.enabled));
+		EngineLoop.Run(1.1f);
+		Assert.All(trails, t => Assert.True(t == null));
 	}
 }

@@ -16,10 +16,21 @@ namespace UnityEngine
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
+		/// <summary>Fields set to {"ref": "a/b"}: the prefab's own object at that path below its root ("" is the root),
+		/// or that object's component of the field's type; set once the whole prefab is built.</summary>
+		static List<Action<GameObject>> refs = new List<Action<GameObject>>();
+
 		internal static GameObject Build(string json, string defaultName)
 		{
+			List<Action<GameObject>> outer = refs;
+			refs = new List<Action<GameObject>>();
 			using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
-				return Build(doc.RootElement, defaultName);
+			{
+				GameObject go = Build(doc.RootElement, defaultName);
+				foreach (Action<GameObject> r in refs) r(go);
+				refs = outer;
+				return go;
+			}
 		}
 
 		static GameObject Build(JsonElement e, string defaultName)
@@ -83,7 +94,16 @@ namespace UnityEngine
 				FieldInfo f = t.GetField(name, Flags);
 				if (f != null)
 				{
-					f.SetValue(target, Convert(value, f.FieldType));
+					if (value.ValueKind == JsonValueKind.Object && value.TryGetProperty("ref", out JsonElement path))
+					{
+						string at = path.GetString();
+						refs.Add(root =>
+						{
+							GameObject part = (at.Length == 0 ? root.transform : root.transform.Find(at)).gameObject;
+							f.SetValue(target, f.FieldType == typeof(GameObject) ? part : part.GetComponent(f.FieldType));
+						});
+					}
+					else f.SetValue(target, Convert(value, f.FieldType));
 					return;
 				}
 				PropertyInfo p = t.GetProperty(name, Flags);
