@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Sits on the main camera and generates the random room chain under GameStage from the settings
 /// GameManager hands it. Each RoomBehaviour builds itself and reports back through RegenFlag
-/// (the chain is thrown away and rolled again), EnemiesCurrent and EntrancePos.
+/// (the chain or the room is thrown away and rolled again), EnemiesCurrent and EntrancePos.
 /// </summary>
 public class RoomManager : MonoBehaviour {
 
@@ -46,6 +46,7 @@ public class RoomManager : MonoBehaviour {
 	public Vector3 EntrancePos;
 
 	private int MAX_TRIES = 20;
+	private int MAX_ROLLS = 200;
 	private List<RoomBehaviour> _rooms = new List<RoomBehaviour> ();
 
 	public void MakeStageAssets (int tileSet) {
@@ -64,23 +65,28 @@ public class RoomManager : MonoBehaviour {
 				pregenerated.Add (r);
 		}
 
-		// A layout whose rooms overlap or cannot place their doors is rolled again; the last try is
-		// kept whatever it flags.
+		// Whole chains are rolled, and the first whose rooms all come out clean is kept. A long
+		// chain (eight rooms and more) almost never does: each turn risks a room touching one before
+		// the last, and a chain that goes on from a room without an exit lands on top of it. So the
+		// try after the last is searched a room at a time.
 		int tries = 0;
 		do {
 			clearRooms ();
 			RegenFlag = false;
 			EnemiesCurrent = 0;
-			makeChain (gameStage, pregenerated);
+			makeChain (gameStage, pregenerated, tries == MAX_TRIES ? MAX_ROLLS : 0);
 			tries++;
-		} while (RegenFlag && tries < MAX_TRIES);
+		} while (RegenFlag && tries <= MAX_TRIES);
 
-		// Rooms joined top to bottom share a whole wall row, which MakeWalls counts against
-		// RegenFlag; the layout is already settled here, so that flag is not acted on.
+		// MakeWalls counts against RegenFlag the wall tiles lying in other rooms, and a room
+		// between two neighbours shares a row or column with each; the layout is settled here, so
+		// RegenFlag keeps the chain's verdict.
+		bool flagged = RegenFlag;
 		foreach (RoomBehaviour r in _rooms) {
 			if (!r.Pregenerated)
 				r.MakeWalls ();
 		}
+		RegenFlag = flagged;
 
 		foreach (RoomBehaviour r in _rooms) {
 			r.CleanUpHangingWalls ();
@@ -120,13 +126,25 @@ public class RoomManager : MonoBehaviour {
 		}
 	}
 
-	private void makeChain (GameObject gameStage, List<RoomBehaviour> pregenerated) {
+	/// <summary>
+	/// Builds the chain one room at a time, so RegenFlag speaks of the room just made: it touches a
+	/// room other than the one it attaches to (checkRoomOverlap), or finds no exit that is not
+	/// aimed at another room (addOpenDoors). While rolls are left a flagged room is thrown away and
+	/// rolled again, and after three such rolls in a row the room before it goes too, since its
+	/// exit leads nowhere; a room left without an exit keeps ExitLoc TOP and Exit zero, which would
+	/// align the next room onto its middle. Without rolls flagged rooms are kept, and RegenFlag
+	/// ends set.
+	/// </summary>
+	private void makeChain (GameObject gameStage, List<RoomBehaviour> pregenerated, int rolls) {
 		int count = Random.Range (RoomsMin, RoomsMax + 1);
 		int pregenAt = Mathf.Max (1, count / 2);
-		RoomBehaviour prev = null;
+		int fails = 0;
+		bool flagged = false;
 
-		for (int i = 0; i < count; i++) {
-			if (i == pregenAt) {
+		for (int i = 0; i < count;) {
+			RoomBehaviour prev = _rooms.Count > 0 ? _rooms[_rooms.Count - 1] : null;
+			RegenFlag = false;
+			if (i == pregenAt && !prev.Pregenerated) {
 				foreach (RoomBehaviour p in pregenerated) {
 					p.Manager = this;
 					p.DoorCount = 0;
@@ -134,27 +152,56 @@ public class RoomManager : MonoBehaviour {
 					_rooms.Add (p);
 					prev = p;
 				}
+				flagged |= RegenFlag;
+				RegenFlag = false;
 			}
 
-			GameObject go = new GameObject ("Room");
-			go.transform.SetParent (gameStage.transform, false);
-			new GameObject ("Static").transform.SetParent (go.transform, false);
-			RoomBehaviour room = go.AddComponent<RoomBehaviour> ();
-			room.Manager = this;
-			room.IsFirst = i == 0;
-			room.IsLast = i == count - 1;
-
-			Vector2 size = new Vector2 (Random.Range (WidthMin, WidthMax + 1), Random.Range (HeightMin, HeightMax + 1));
-			if (prev == null)
-				room.create (Vector2.zero, size);
-			else
-				room.create (prev, size);
-
-			// Wall checks such as MakeObjectiveLoc look for ROOM_ in the owner's name.
-			go.name = "ROOM_" + i;
+			RoomBehaviour room = makeRoom (gameStage, i, count, prev);
+			if (RegenFlag && rolls > 0) {
+				rolls--;
+				removeRoom (room);
+				if (++fails >= 3 && prev != null && !prev.Pregenerated) {
+					_rooms.Remove (prev);
+					removeRoom (prev);
+					fails = 0;
+					i--;
+				}
+				continue;
+			}
+			flagged |= RegenFlag;
 			_rooms.Add (room);
-			prev = room;
+			fails = 0;
+			i++;
 		}
+		RegenFlag = flagged;
+	}
+
+	private RoomBehaviour makeRoom (GameObject gameStage, int i, int count, RoomBehaviour prev) {
+		GameObject go = new GameObject ("Room");
+		go.transform.SetParent (gameStage.transform, false);
+		new GameObject ("Static").transform.SetParent (go.transform, false);
+		RoomBehaviour room = go.AddComponent<RoomBehaviour> ();
+		room.Manager = this;
+		room.IsFirst = i == 0;
+		room.IsLast = i == count - 1;
+
+		Vector2 size = new Vector2 (Random.Range (WidthMin, WidthMax + 1), Random.Range (HeightMin, HeightMax + 1));
+		if (prev == null)
+			room.create (Vector2.zero, size);
+		else
+			room.create (prev, size);
+
+		// Wall checks such as MakeObjectiveLoc look for ROOM_ in the owner's name.
+		go.name = "ROOM_" + i;
+		return room;
+	}
+
+	/// <summary>
+	/// At once, so the physics checks of the next roll no longer see it; its enemies are uncounted.
+	/// </summary>
+	private void removeRoom (RoomBehaviour room) {
+		EnemiesCurrent -= room.EnemyCount;
+		DestroyImmediate (room.gameObject);
 	}
 
 	private void clearRooms () {

@@ -2,32 +2,32 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The job "room generation": GameManager's generator settings handed to the RoomManager on the
 /// main camera, as GameManager.generateCurrentRoom does, build a chain of walled rooms with an
-/// entrance and an exit under GameStage.
+/// entrance and an exit under GameStage. The rooms of the chain meet only where each shares one
+/// wall row or column with the next.
 /// </summary>
 public class RoomGenerationTests
 {
-	[Fact]
-	public void GeneratesRoomChainWithEntranceAndExit()
+	/// <summary>The RandomMission scene, whose generator the main camera holds.</summary>
+	static RoomManager Scene(int seed)
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "rooms-" + Guid.NewGuid().ToString("N")));
 		EngineLoop.Reset();
-		UnityEngine.Random.InitState(7);
+		UnityEngine.Random.InitState(seed);
 		GameManager.Instance.SelfDestruct();
+		CombatTests.BuildLevel(true);
+		return Camera.main.GetComponent<RoomManager>();
+	}
 
-		// The RandomMission scene's objects that the generator and the level counter use.
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<RoomManager>();
-		GameObject gameStage = new GameObject("GameStage");
-		GameObject canvasUI = new GameObject("CanvasUI");
-		new GameObject("LVL").AddComponent<Text>().transform.SetParent(canvasUI.transform);
+	[Fact]
+	public void GeneratesRoomChainWithEntranceAndExit()
+	{
+		RoomManager RM = Scene(7);
+		GameObject gameStage = GameObject.Find("GameStage");
 
 		// A fresh GameManager holds the run-start tuning with an empty enemy pool; one step of the
 		// generator settings (endless level 2) brings in the first enemy tier.
@@ -36,7 +36,6 @@ public class RoomGenerationTests
 		gm.AdvanceSurvivalWaves();
 		Assert.Contains(gm.EnemyList, e => e.path == "Enemies/Soldier");
 
-		RoomManager RM = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<RoomManager>();
 		RM.MakeStageAssets(gm.TileSet);
 		RM.EnemyBias = gm.EnemyBias;
 		RM.EnemyList = gm.EnemyList;
@@ -88,5 +87,36 @@ public class RoomGenerationTests
 			Assert.Contains(gm.EnemyList, e => enemy.name == e.path.Substring("Enemies/".Length) + "(Clone)");
 			Assert.NotNull(enemy.transform.parent.GetComponent<RoomBehaviour>());
 		}
+	}
+
+	/// <summary>
+	/// The boss tuning (eight rooms) of the boss rush and of a sector's level 11, generated as a
+	/// level scene's start (GameManager.OnSceneStart) generates it: over a few seeds a layout is
+	/// found with RegenFlag clear, and no two rooms overlap by more than one wall row or column.
+	/// </summary>
+	[Fact]
+	public void BossLevelsFindEightRoomsThatDoNotOverlap()
+	{
+		foreach (GameMode mode in new[] { GameMode.BOSSRUSH, GameMode.CAMPAIGN })
+			for (int seed = 1; seed <= 4; seed++)
+			{
+				RoomManager RM = Scene(seed);
+				GameManager gm = GameManager.Instance;
+				gm.Mode = mode;
+				gm.CurrentSector = 1;
+				gm.CurrentLevel = 11;
+				gm.OnSceneStart();
+
+				Assert.False(RM.RegenFlag, mode + " " + seed);
+				Bounds[] rooms = GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Select(r => r.GetComponent<BoxCollider2D>().bounds).ToArray();
+				Assert.Equal(8, rooms.Length);
+				for (int i = 0; i < rooms.Length; i++)
+					for (int j = i + 1; j < rooms.Length; j++)
+					{
+						float x = Mathf.Min(rooms[i].max.x, rooms[j].max.x) - Mathf.Max(rooms[i].min.x, rooms[j].min.x);
+						float y = Mathf.Min(rooms[i].max.y, rooms[j].max.y) - Mathf.Max(rooms[i].min.y, rooms[j].min.y);
+						Assert.True(x <= 1 || y <= 1, mode + " " + seed + ": rooms " + i + " and " + j);
+					}
+			}
 	}
 }

@@ -14,7 +14,9 @@ using Xunit;
 /// shows the sector's dialog from SagaMapManager once and saves its didDialog flag, so it is not
 /// shown again, also after a restart; a level's dialog (GameEventManager.AddCampaignDialog, from
 /// GameManager.OnSceneStart) shows the level's text and goes away by itself. A dialog left open by a
-/// scene change must not hold back the dialogs after it in DialogManager's stack.
+/// scene change must not hold back the dialogs after it in DialogManager's stack. Also the job
+/// "story movies": a sector's end plays its movie popup (PopupMovieHandler), which the gallery
+/// replays once the sector's boss level has a star.
 /// </summary>
 public class StoryTests
 {
@@ -28,9 +30,11 @@ public class StoryTests
 		DialogManager.Instance.Destroy();
 	}
 
-	/// <summary>The objects of a scene with dialogs: camera, UI selector and the dialog canvas.</summary>
-	static void DialogScene()
+	/// <summary>The map screen after the tutorial: camera, UI selector, the dialog and transition
+	/// canvases, the map, its coin counter and spinner, and its closed level popup.</summary>
+	static LevelSelectHandler MapScene()
 	{
+		GameManager.Instance.FirstTutorial = true;
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
@@ -41,14 +45,6 @@ public class StoryTests
 		events.AddComponent<UISelector>();
 		new GameObject("CanvasDialog").AddComponent<Canvas>();
 		new GameObject("CanvasTransition").AddComponent<Canvas>();
-	}
-
-	/// <summary>The map screen after the tutorial: the map, its coin counter and spinner, and its
-	/// closed level popup.</summary>
-	static LevelSelectHandler MapScene()
-	{
-		GameManager.Instance.FirstTutorial = true;
-		DialogScene();
 		GameObject canvas = new GameObject("Canvas");
 		canvas.AddComponent<Canvas>();
 		GameObject uiCoins = new GameObject("UICoins");
@@ -121,8 +117,7 @@ public class StoryTests
 	public void LevelDialogShowsTheLevelsTextAndClosesItself()
 	{
 		Start("leveldialog");
-		DialogScene();
-		EngineLoop.Step(1f / 60f);
+		CombatTests.BuildLevel(false);
 		GameEventManager.Instance.AddCampaignDialog(2, 5);
 		EngineLoop.Run(0.5f);
 		DialogBoxHandler dialog = Assert.Single(Dialogs());
@@ -183,5 +178,47 @@ public class StoryTests
 			SaveManager.Instance.SelfDestruct();
 			SagaMapManager.Instance.SelfDestruct();
 		}
+	}
+
+	/// <summary>Runs the movie popup: its clip plays, and a second after the last frame it closes.</summary>
+	static void PlaysAndCloses(PopupMovieHandler movie)
+	{
+		EngineLoop.Run(1f);
+		Assert.True(movie.GetComponentInChildren<GAF.Core.GAFBakedMovieClip>().isPlaying());
+		EngineLoop.Run(3f);
+		Assert.True(movie == null);
+	}
+
+	[Fact]
+	public void SectorEndPlaysItsMovieAndTheGalleryReplaysIt()
+	{
+		Start("movie");
+		CombatTests.BuildLevel(false);
+		new GameObject("Canvas").AddComponent<Canvas>();
+
+		// After the stars of 1-11 PostStoryHandler has the next levels opened: sector 1 ends with
+		// its movie over the hidden stage, and the sector's unit is unlocked.
+		GameManager gm = GameManager.Instance;
+		gm.Mode = GameMode.CAMPAIGN;
+		gm.CurrentSector = 1;
+		gm.CurrentLevel = 11;
+		gm.UpdateCampaignLevels();
+		PopupMovieHandler movie = GameObject.Find("CanvasTransition").GetComponentInChildren<PopupMovieHandler>();
+		Assert.Equal("1_Raffa(Clone)", movie.name);
+		Assert.Null(GameObject.Find("GameStage"));
+		Assert.True(SaveManager.Instance.GetUnitUnlocked(1));
+		PlaysAndCloses(movie);
+
+		// A star on 1-11 opens the gallery's third slot, which replays that movie.
+		var levels = SagaMapManager.Instance.Sectors[0].levels;
+		SagaMapManager.LevelData boss = levels[10];
+		boss.stars = 1;
+		levels[10] = boss;
+		GallerySelectHandler gallery = new GameObject("Gallery").AddComponent<GallerySelectHandler>();
+		EngineLoop.Step(1f / 60f);
+		gallery.ViewMovie(3);
+		movie = GameObject.Find("Canvas").GetComponentInChildren<PopupMovieHandler>();
+		Assert.Equal("1_Raffa(Clone)", movie.name);
+		PlaysAndCloses(movie);
 	}
 }
