@@ -41,6 +41,8 @@ public static class Player
 			part.AddComponent<RectTransform>();
 			part.transform.SetParent(splash.transform, false);
 		}
+		// The ad service's session results reach the game through this receiver, placed in the splash scene.
+		splash.AddComponent<FuseAdsReceiver>();
 		splash.AddComponent<SplashScreenHandler>();
 
 		for (int frame = 0; reached == null && frame < 60 * 60; frame++)

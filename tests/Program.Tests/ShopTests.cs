@@ -20,6 +20,7 @@ public class ShopTests
 	[Fact]
 	public void CoinPackPaysOnlyWhenThePurchaseSucceeds()
 	{
+		UnityPurchasing.NewAccount();
 		UISceneHandler ui = StartMenu("shop");
 		PopupShopHandler shop = OpenShop(ui);
 
@@ -31,7 +32,7 @@ public class ShopTests
 		shop.OnBuyCoinPack1();
 		Assert.Equal(3000, SaveManager.Instance.GetCoins());
 
-		// Nothing was bought before, so a restore grants nothing.
+		// The store account owned nothing before and a coin pack is used up, so a restore grants nothing.
 		shop.OnRestoreStart();
 		Assert.Equal(3000, SaveManager.Instance.GetCoins());
 		Assert.False(IAPManager.Instance.GetProductRestored(IAPManager.Bundle1));
@@ -39,8 +40,9 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void BundleUnlocksTheStoryOnceAndIsThenShownAsPurchased()
+	public void BundleUnlocksTheStoryOnceAndIsRestoredAfterAReinstall()
 	{
+		UnityPurchasing.NewAccount();
 		UISceneHandler ui = StartMenu("bundle");
 		PopupShopHandler shop = OpenShop(ui);
 		Button bundleButton = GameObject.Find("CanvasTransition/PopupShop/Image/Scroll View/Viewport/Content/ShopSlot4/Button").GetComponent<Button>();
@@ -61,10 +63,20 @@ public class ShopTests
 		Assert.False(bundleButton.interactable);
 		Assert.Equal("Already\nPurchased", bundleButton.transform.Find("Text").GetComponent<Text>().text);
 
-		// A later restore does not hand the bundle's coins out again.
+		// A later restore hands the bundle back, and its coins are not given out again.
 		shop.OnRestoreStart();
 		Assert.Equal(50000, SaveManager.Instance.GetCoins());
 		Assert.True(SagaMapManager.Instance.CheckPurchaseMap(() => { }, () => { }, 4));
+		Assert.False(IAPManager.Instance.DidRestorePurchases);
+
+		// After a reinstall (new prefs) the store account still owns the bundle: a restore grants it.
+		shop = OpenShop(StartMenu("bundle-reinstall"));
+		Assert.False(SaveManager.Instance.GetStoryPurchased());
+		shop.OnRestoreStart();
+		Assert.True(SaveManager.Instance.GetStoryPurchased());
+		Assert.Equal(50000, SaveManager.Instance.GetCoins());
+		Assert.True(IAPManager.Instance.GetProductRestored(IAPManager.Bundle1));
+		Assert.True(IAPManager.Instance.DidRestorePurchases);
 	}
 
 	[Fact]

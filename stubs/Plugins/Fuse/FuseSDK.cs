@@ -1,6 +1,7 @@
-// Stands in for the Fuse SDK (FuseSDK and FuseMisc): an ad service, not rebuilt. No zone ever has an
-// ad unless a test's own call (MakeAdReady / MakeRewardedReady) puts one there; showing it then
-// reports the outcome that call chose through the SDK's events, on the next frame.
+// Stands in for the Fuse SDK (FuseSDK and FuseMisc): an ad service, not rebuilt. StartSession is
+// accepted: the session start and then the game configuration are raised on the next frame. No zone
+// ever has an ad unless a test's own call (MakeAdReady / MakeRewardedReady) puts one there; showing it
+// then reports the outcome that call chose through the SDK's events, on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,10 +34,10 @@ public static class FuseSDK
 	static readonly Dictionary<string, ZoneAd> ready = new Dictionary<string, ZoneAd>();
 	static readonly List<Action> pending = new List<Action>();
 
-	// No session answer ever arrives from the service, so these handlers are not kept.
-	public static event Action SessionStartReceived { add { } remove { } }
+	public static event Action SessionStartReceived;
+	// The service accepts every session, so no login error is ever raised and its handlers are not kept.
 	public static event Action<FuseMisc.FuseError> SessionLoginError { add { } remove { } }
-	public static event Action GameConfigurationReceived { add { } remove { } }
+	public static event Action GameConfigurationReceived;
 	public static event Action<bool, FuseMisc.FuseError> AdAvailabilityResponse;
 	public static event Action<FuseMisc.RewardedInfo> RewardedAdCompletedWithObject;
 	public static event Action AdWillClose;
@@ -48,16 +49,26 @@ public static class FuseSDK
 			pending.Clear();
 			ready.Clear();
 			SessionStarted = false;
+			SessionStartReceived = null;
+			GameConfigurationReceived = null;
 			AdAvailabilityResponse = null;
 			RewardedAdCompletedWithObject = null;
 			AdWillClose = null;
 		};
 	}
 
-	/// <summary>Stand-in: whether StartSession was called. No session answer ever arrives.</summary>
+	/// <summary>Stand-in: whether StartSession was called.</summary>
 	public static bool SessionStarted { get; private set; }
 
-	public static void StartSession() { SessionStarted = true; }
+	/// <summary>The service accepts the session: next frame the session start, then the game configuration.</summary>
+	public static void StartSession()
+	{
+		SessionStarted = true;
+		pending.Add(() => {
+			SessionStartReceived?.Invoke();
+			GameConfigurationReceived?.Invoke();
+		});
+	}
 
 	/// <summary>Asks the service for an ad; no ad arrives from it.</summary>
 	public static void PreloadAdForZoneID(string zoneId) { }

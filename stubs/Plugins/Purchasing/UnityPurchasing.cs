@@ -1,6 +1,9 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing): billing, not rebuilt. Initialization knows the
 // products it is given; every purchase answers unpaid (PaymentDeclined) unless a test's own call
-// (UnityPurchasing.SucceedNextPurchase) makes the next one succeed; a restore finds nothing.
+// (UnityPurchasing.SucceedNextPurchase) makes the next one succeed. The store account owns the
+// non-consumables paid so far in this process, across restarts (EngineLoop.Reset, a reinstall), until
+// a test's own call (UnityPurchasing.NewAccount) signs in an account that owns nothing; a restore
+// hands those back through ProcessPurchase.
 using System;
 using System.Collections.Generic;
 
@@ -119,6 +122,7 @@ namespace UnityEngine.Purchasing
 	public static class UnityPurchasing
 	{
 		static bool succeedNext;
+		static readonly List<string> owned = new List<string>();
 
 		static UnityPurchasing()
 		{
@@ -134,6 +138,9 @@ namespace UnityEngine.Purchasing
 
 		/// <summary>Stand-in: the next purchase is paid and succeeds.</summary>
 		public static void SucceedNextPurchase() { succeedNext = true; }
+
+		/// <summary>Stand-in: the store account is a new one that owns nothing.</summary>
+		public static void NewAccount() { owned.Clear(); }
 
 		class Store : IStoreController, IExtensionProvider, IAppleExtensions
 		{
@@ -154,13 +161,19 @@ namespace UnityEngine.Purchasing
 					return;
 				}
 				succeedNext = false;
+				if (product.definition.type == ProductType.NonConsumable && !owned.Contains(product.definition.id)) owned.Add(product.definition.id);
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 
 			public T GetExtension<T>() where T : IStoreExtension { return this is T t ? t : default(T); }
 
-			/// <summary>Nothing was bought before, so no purchase comes back.</summary>
-			public void RestoreTransactions(Action<bool> callback) { callback(true); }
+			/// <summary>Every product the account owns comes back as a purchase, then the restore succeeds.</summary>
+			public void RestoreTransactions(Action<bool> callback)
+			{
+				foreach (string id in owned.ToArray())
+					if (products.WithID(id) != null) listener.ProcessPurchase(new PurchaseEventArgs(products.WithID(id)));
+				callback(true);
+			}
 		}
 	}
 }

@@ -45,12 +45,14 @@ namespace UnityEngine
 				Time.inFixedStep = true;
 				Time.fixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
+				Physics2D.SendTriggerEnters();
 				Time.inFixedStep = false;
 			}
 			Broadcast("Update");
 			RunCoroutines(false);
 			Raise(FrameUpdate);
 			Broadcast("LateUpdate");
+			RenderImages();
 			RunCoroutines(true);
 			for (int i = 0; i < delayedDestroy.Count; i++)
 				if (delayedDestroy[i].at <= Time.time)
@@ -224,6 +226,20 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Messages.Run(mb, message);
+		}
+
+		/// <summary>The cameras draw: OnRenderImage(source, destination) to each enabled behaviour of an
+		/// enabled camera that has it, with a screen-sized source and the camera's target (null: the screen).</summary>
+		static void RenderImages()
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				if (mb.destroyed || !mb.isActiveAndEnabled) continue;
+				System.Reflection.MethodInfo m = Messages.WithTwo(mb, "OnRenderImage");
+				Camera cam = m != null ? mb.GetComponent<Camera>() : null;
+				if (cam != null && cam.enabled)
+					Messages.Invoke(mb, m, new object[] { new RenderTexture(cam.pixelWidth, cam.pixelHeight, 24), cam.targetTexture });
+			}
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay)

@@ -18,12 +18,20 @@ namespace UnityEngine
 			List<MethodInfo> list = new List<MethodInfo>();
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(Flags))
-					if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1
+					if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 2
 						&& !list.Exists(o => o.GetParameters().Length == m.GetParameters().Length))
 						list.Add(m);
 			found = list.ToArray();
 			cache[(type, name)] = found;
 			return found;
+		}
+
+		/// <summary>The script's method of that name taking two values (OnRenderImage), or null.</summary>
+		internal static MethodInfo WithTwo(MonoBehaviour mb, string name)
+		{
+			foreach (MethodInfo m in Find(mb.GetType(), name))
+				if (m.GetParameters().Length == 2) return m;
+			return null;
 		}
 
 		internal static bool Has(MonoBehaviour mb, string name)

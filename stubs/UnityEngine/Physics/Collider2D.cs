@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Collider2D and BoxCollider2D: an axis-aligned box in world space (offset
-// and size times the transform's lossyScale, around its position; rotation is ignored) that
-// Physics2D queries. Every collider made registers itself so Physics2D can find it.
+// Stand-in for UnityEngine.Collider2D and BoxCollider2D: a box in world space (offset and size
+// times the transform's lossyScale, around its position, turned by its rotation about z) that
+// Physics2D queries through its axis-aligned bounds. Every collider made registers itself so Physics2D can find it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,14 +20,7 @@ namespace UnityEngine
 		/// <summary>The world-space box; a base collider has no extent.</summary>
 		public virtual Bounds bounds
 		{
-			get { return new Bounds(WorldCenter(Vector2.zero), Vector3.zero); }
-		}
-
-		protected Vector3 WorldCenter(Vector2 localOffset)
-		{
-			Vector3 p = transform.position;
-			Vector3 s = transform.lossyScale;
-			return new Vector3(p.x + localOffset.x * s.x, p.y + localOffset.y * s.y, p.z);
+			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 	}
 
@@ -40,7 +33,12 @@ namespace UnityEngine
 			get
 			{
 				Vector3 s = transform.lossyScale;
-				return new Bounds(WorldCenter(offset), new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), 0f));
+				Quaternion q = transform.rotation;
+				Vector3 p = transform.position;
+				Vector3 at = q * new Vector3(offset.x * s.x, offset.y * s.y, 0f);
+				Vector3 r = q * Vector3.right;
+				float x = Mathf.Abs(size.x * s.x), y = Mathf.Abs(size.y * s.y);
+				return new Bounds(new Vector3(p.x + at.x, p.y + at.y, p.z), new Vector3(Mathf.Abs(r.x) * x + Mathf.Abs(r.y) * y, Mathf.Abs(r.y) * x + Mathf.Abs(r.x) * y, 0f));
 			}
 		}
 	}

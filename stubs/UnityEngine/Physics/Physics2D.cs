@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Physics2D: exact queries over the enabled BoxCollider2D components of active
 // objects, as world-space axis-aligned boxes (triggers included). Edges count as inside; a ray that
-// starts inside a box hits it at distance 0 with the normal against the ray.
+// starts inside a box hits it at distance 0 with the normal against the ray. After each fixed step the
+// loop sends OnTriggerEnter2D for the pairs of boxes that began to overlap (SendTriggerEnters).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +9,57 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public const int AllLayers = -1;
+
+		/// <summary>The pairs of boxes that overlapped at the last fixed step.</summary>
+		static HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+
+		struct Box
+		{
+			public BoxCollider2D c;
+			public float x0, x1, y0, y1;
+			public bool trigger, body;
+		}
+
+		/// <summary>
+		/// OnTriggerEnter2D, once, to every behaviour of each object (disabled ones too, as the engine
+		/// does) with the other's box, for each pair that overlaps now and did not at the last step,
+		/// where one box is a trigger and one of the two objects has a Rigidbody2D. The boxes are swept
+		/// along x so only neighbours are compared.
+		/// </summary>
+		internal static void SendTriggerEnters()
+		{
+			Collider2D.all.RemoveAll(c => c == null);
+			var boxes = new List<Box>(Collider2D.all.Count);
+			foreach (Collider2D c in Collider2D.all)
+			{
+				if (!(c is BoxCollider2D box) || !box.enabled || !box.gameObject.activeInHierarchy) continue;
+				Bounds b = box.bounds;
+				Vector3 min = b.min, max = b.max;
+				bool body = false;
+				foreach (Component k in box.gameObject.components) body |= k is Rigidbody2D;
+				boxes.Add(new Box { c = box, x0 = min.x, x1 = max.x, y0 = min.y, y1 = max.y, trigger = box.isTrigger, body = body });
+			}
+			boxes.Sort((p, q) => p.x0.CompareTo(q.x0));
+			var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+			var entered = new List<(BoxCollider2D, BoxCollider2D)>();
+			for (int i = 0; i < boxes.Count; i++)
+			{
+				Box a = boxes[i];
+				for (int j = i + 1; j < boxes.Count && boxes[j].x0 <= a.x1; j++)
+				{
+					Box b = boxes[j];
+					if (!(a.body || b.body) || !(a.trigger || b.trigger) || b.y0 > a.y1 || b.y1 < a.y0 || a.c.gameObject == b.c.gameObject) continue;
+					now.Add((a.c, b.c));
+					if (!touching.Contains((a.c, b.c)) && !touching.Contains((b.c, a.c))) entered.Add((a.c, b.c));
+				}
+			}
+			touching = now;
+			foreach (var (a, b) in entered)
+			{
+				Messages.SendTo(a.gameObject, "OnTriggerEnter2D", b);
+				Messages.SendTo(b.gameObject, "OnTriggerEnter2D", a);
+			}
+		}
 
 		/// <summary>The boxes a query sees, in the order their colliders were made.</summary>
 		static List<KeyValuePair<BoxCollider2D, Bounds>> Boxes(int layerMask)

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer, MeshFilter and the
-// UnityEngine.Rendering enums they use: plain state, nothing is drawn. material gives this
-// renderer its own copy of the shared material, as in Unity; isVisible means the bounds lie in
-// the main camera's orthographic view.
+// UnityEngine.Rendering enums they use: plain state, nothing is drawn. A SpriteRenderer starts with
+// the default sprite material (shader "Sprites/Default"); material gives this renderer its own copy
+// of the shared material, as in Unity; isVisible means the bounds lie in the main camera's
+// orthographic view.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -99,7 +100,7 @@ namespace UnityEngine
 	{
 		public SpriteRenderer()
 		{
-			Material m = new Material();
+			Material m = new Material(new Shader { name = "Sprites/Default" });
 			m.name = "Sprites-Default";
 			sharedMaterial = m;
 		}
