@@ -153,6 +153,16 @@ public class UnitWeaponTests
 		Assert.True(body.GetVelocity().y > 0f);
 		Assert.True(body.UseGravity);
 		Assert.True(growth.GetComponent<BoxCollider2D>().isTrigger);
+		// With the weapon held, the growth brought onto the enemy hurts it once (1 damage), however
+		// long it stays there (GrowPassive.OnTriggerEnter2D).
+		weapon.enabled = false;
+		int health = enemy.GetHealth();
+		for (int i = 0; i < 10; i++)
+		{
+			growth.transform.position = enemy.transform.position;
+			EngineLoop.Step(0.02f);
+		}
+		Assert.Equal(health - 1, enemy.GetHealth());
 		// It lasts the weapon's GrowthDuration (1.5 s without upgrades).
 		EngineLoop.Run(1.6f);
 		Assert.True(growth == null);
