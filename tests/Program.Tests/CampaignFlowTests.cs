@@ -146,6 +146,21 @@ public class CampaignFlowTests
 		return Analytics.Events.Any(e => e.Key == "FTUE" && (string)e.Value["step"] == ftueStep);
 	}
 
+	/// <summary>
+	/// A first play's campaign map (the splash hands a first play to the map in campaign mode,
+	/// SplashScreenHandler.DoStoryTransition) with sector 1's levels shown.
+	/// </summary>
+	static LevelSelectHandler OpenMap(string folder)
+	{
+		Begin(folder);
+		GameManager.Instance.Mode = GameMode.CAMPAIGN;
+		SceneManager.LoadScene("MapScreen");
+		EngineLoop.Step(Frame);
+		LevelSelectHandler map = Map();
+		map.PopUpLevels(1);
+		return map;
+	}
+
 	static PostStoryHandler Post()
 	{
 		return GameObject.Find("CanvasUI").GetComponent<PostStoryHandler>();
@@ -156,13 +171,7 @@ public class CampaignFlowTests
 	[Fact]
 	public void MapStartsALevelWhoseExitOpensTheNextOneOnTheMap()
 	{
-		Begin("level");
-		// The splash hands a first play to the map in campaign mode (SplashScreenHandler.DoStoryTransition).
-		GameManager.Instance.Mode = GameMode.CAMPAIGN;
-		SceneManager.LoadScene("AgentAliens/MapScreen");
-		EngineLoop.Step(Frame);
-		LevelSelectHandler map = Map();
-		map.PopUpLevels(1);
+		LevelSelectHandler map = OpenMap("level");
 		Assert.True(Open(map, 1));
 		Assert.False(Open(map, 2));
 
@@ -213,7 +222,7 @@ public class CampaignFlowTests
 		// A first play on the map: the intro, then the controls choice starts the tutorial.
 		Begin("tutorial");
 		GameManager.Instance.Mode = GameMode.CAMPAIGN;
-		SceneManager.LoadScene("AgentAliens/MapScreen");
+		SceneManager.LoadScene("MapScreen");
 		EngineLoop.Step(Frame);
 		Common();
 		new GameObject("Map").AddComponent<SagaMapHandler>();
@@ -232,7 +241,7 @@ public class CampaignFlowTests
 
 		// A first play that meets ControlInit is asked too; that tutorial ends on the main menu.
 		Begin("controlinit");
-		SceneManager.LoadScene("AgentAliens/MainMenu");
+		SceneManager.LoadScene("MainMenu");
 		EngineLoop.Step(Frame);
 		Common();
 		new GameObject("ControlInit").AddComponent<ControlInit>();
@@ -255,12 +264,7 @@ public class CampaignFlowTests
 	[Fact]
 	public void BossLevelIsAGeneratedRoomAndAnUnboughtNextSectorAsksFirst()
 	{
-		Begin("boss");
-		GameManager.Instance.Mode = GameMode.CAMPAIGN;
-		SceneManager.LoadScene("AgentAliens/MapScreen");
-		EngineLoop.Step(Frame);
-		LevelSelectHandler map = Map();
-		map.PopUpLevels(1);
+		LevelSelectHandler map = OpenMap("boss");
 
 		// Level 11 is no fixed scene: a generated room with the boss tuning, no soldiers (only alarms).
 		map.LoadLevel(11);

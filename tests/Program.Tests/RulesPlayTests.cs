@@ -328,7 +328,7 @@ public class RulesPlayTests
 		Assert.Equal((20, 3), (save.GetHighScoreEndless(), save.GetHighLvlEndless()));
 
 		// The tutorial's coins are not banked.
-		UnityEngine.SceneManagement.SceneManager.LoadScene("AgentAliens/Tutorial");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Tutorial");
 		EngineLoop.Step(0.02f);
 		CombatTests.BuildLevel(false);
 		gm.AddScore(15);
