@@ -28,16 +28,12 @@ namespace UnityEngine
 		/// </summary>
 		internal static void SendTriggerEnters()
 		{
-			Collider2D.all.RemoveAll(c => c == null);
-			var boxes = new List<Box>(Collider2D.all.Count);
-			foreach (Collider2D c in Collider2D.all)
+			var boxes = new List<Box>();
+			foreach (var pair in Boxes(AllLayers))
 			{
-				if (!(c is BoxCollider2D box) || !box.enabled || !box.gameObject.activeInHierarchy) continue;
-				Bounds b = box.bounds;
-				Vector3 min = b.min, max = b.max;
-				bool body = false;
-				foreach (Component k in box.gameObject.components) body |= k is Rigidbody2D;
-				boxes.Add(new Box { c = box, x0 = min.x, x1 = max.x, y0 = min.y, y1 = max.y, trigger = box.isTrigger, body = body });
+				BoxCollider2D box = pair.Key;
+				Vector3 min = pair.Value.min, max = pair.Value.max;
+				boxes.Add(new Box { c = box, x0 = min.x, x1 = max.x, y0 = min.y, y1 = max.y, trigger = box.isTrigger, body = box.GetComponent<Rigidbody2D>() != null });
 			}
 			boxes.Sort((p, q) => p.x0.CompareTo(q.x0));
 			var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
