@@ -171,7 +171,10 @@ namespace UnityEngine.Purchasing
 			public void RestoreTransactions(Action<bool> callback)
 			{
 				foreach (string id in owned.ToArray())
-					if (products.WithID(id) != null) listener.ProcessPurchase(new PurchaseEventArgs(products.WithID(id)));
+				{
+					Product product = products.WithID(id);
+					if (product != null) listener.ProcessPurchase(new PurchaseEventArgs(product));
+				}
 				callback(true);
 			}
 		}
