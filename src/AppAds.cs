@@ -63,7 +63,7 @@ public class AppAds : MonoBehaviour
             AudioManager.Instance.PauseBackground(true);
             chosenHandler.Show(type, result => {
                 Trace.Log("[AdHandler] Result "+result.ToString());
-                // Background audio resumes here only on SUCCESS. Types other than 1, 2 and 3 log
+                // Background audio resumes on every result. Types other than 1, 2 and 3 log
                 // no analytics.
                 if(result == AdHandler.Result.SUCCESS) {
                     AudioManager.Instance.PauseBackground(false);
@@ -80,6 +80,7 @@ public class AppAds : MonoBehaviour
 
                 }
                 else {
+                    AudioManager.Instance.PauseBackground(false);
                     callback(false);
                 }
             });
