@@ -79,7 +79,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalHealth() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
             if (b != null) {
                 // Health and shield are summed as amount divided by Duration, so 20 health over 4
                 // s adds 5. The other totals add the raw amount.
@@ -95,7 +95,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalShield() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
             if (b != null) {
                 result += b.Shield() / b.Duration;
             }
@@ -109,7 +109,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalDamage() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
             if (b != null) {
                 result += b.Damage();
             }
@@ -123,7 +123,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalCooldown() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
             if (b != null) {
                 result += b.Cooldown();
             }
@@ -137,7 +137,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalFireRate() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
             if (b != null) {
                 result += b.FireRate();
             }
@@ -151,7 +151,7 @@ public class BuffList : MonoBehaviour {
 
 	public float TotalBulletSpeed() {
 		float result = 0f;
-		foreach (BuffBase b in _list) {
+		foreach (BuffBase b in _list.ToArray()) {
 			if (b != null) {
 				result += b.BulletSpeed();
 			}
