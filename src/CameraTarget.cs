@@ -86,6 +86,9 @@ public class CameraTarget : MonoBehaviour {
 
         if(newTarget != null) {
             TargetObject = newTarget;
+            _rigidBody = null;
+            _charControl = null;
+            _collision2D = null;
         }
     }
 
