@@ -415,7 +415,7 @@ public class CarouselFilmLayer : MonoBehaviour
             // Example with a 600 viewport and PageSize 1: content is 1800 wide with its centre at
             // 900. The current item gives (900 − 300) / 1200 = 0.5, the next item at 1500 gives 1,
             // and the previous item at 300 gives 0.
-            _snapTarget.x = _procPos.x / (_viewSize.x * 2);
+            _snapTarget.x = _procPos.x / (_contentTransform.rect.width - _viewSize.x);
         }
         else
         {
@@ -423,7 +423,7 @@ public class CarouselFilmLayer : MonoBehaviour
 
             _procPos.y = _items[_currentIndex].GetComponent<RectTransform>().anchoredPosition.y + (_viewSize.y / 2);
 
-            _snapTarget.y = _procPos.y / (_viewSize.y * 2);
+            _snapTarget.y = _procPos.y / (_contentTransform.rect.height - _viewSize.y);
 
             // Vertical normalized position runs from 0 at the bottom to 1 at the top, while item y
             // is negative. With a 600 viewport, the current item at −900 gives −600 / 1200 + 1 =
@@ -472,6 +472,7 @@ public class CarouselFilmLayer : MonoBehaviour
     public void OnTouchBegan()
     {
         _contentStartPos = _contentTransform.anchoredPosition;
+        _contentEndPos = _contentStartPos;
 
         _isScrolling = true;
     }
@@ -480,7 +481,7 @@ public class CarouselFilmLayer : MonoBehaviour
     {
 
         // With no more items than PageSize and MainIndex −1, the end position is not updated, so
-        // the distance is measured against the last snap position.
+        // it stays at the touch start position.
         if (_itemSize > PageSize || MainIndex != -1)
         {
             _contentEndPos = _contentTransform.anchoredPosition;
