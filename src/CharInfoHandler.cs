@@ -34,7 +34,7 @@ public class CharInfoHandler : MonoBehaviour
 			var infoButton = GameObject.Find("Canvas/Upgrade Info/InfoButton").gameObject;
 			var selectButton = GameObject.Find("Canvas/Character Scroller/PlayButton").gameObject;
 			var unlockButton = GameObject.Find("Canvas/Character Info/Image/UnlockButton").gameObject;
-			var soon = GameObject.Find("Canvas/Character Info/Image/Soon").gameObject;
+			var soon = GameObject.Find("Canvas/Character Info/Image/Soon");
 			var coinButton = GameObject.Find("Canvas/UICoins/BuyCoins");
 			
 			if (index < SaveManager.Instance.CharData.Count && SaveManager.CharacterAvailable(index)  || (SaveManager.Instance.GetUnitUnlocked(index) || SaveManager.Instance.GetTicketsAlien(index) > 0))
@@ -76,7 +76,10 @@ public class CharInfoHandler : MonoBehaviour
 					if (SaveManager.CharacterAvailable(index))
 					{
 						unlockButton.SetActive(true);
-						soon.SetActive(false);
+						if (soon)
+						{
+							soon.SetActive(false);
+						}
 						UISelector.Instance.SetNavRight(selectButton, unlockButton, true);
 						UISelector.Instance.SetNavDown(coinButton, unlockButton, false);
 						if (index <= SagaMapManager.Instance.Sectors.Count)
