@@ -75,6 +75,8 @@ public class CharacterScrollerHandler : MonoBehaviour
 		foreach(var btn in CharButtons)
 		{
 			item = btn.transform.Find("Image").gameObject;
+			if(item.transform.Find("AlienTicket(Clone)"))
+				Destroy(item.transform.Find("AlienTicket(Clone)").gameObject);
 
 			// A portrait shows if the alien is not in the locked list or has at least one ticket.
 			// The ticket count is added only for locked aliens.
@@ -98,6 +100,8 @@ public class CharacterScrollerHandler : MonoBehaviour
 				GOMacros.SetScale(item, 0f, 0f, 0f);
 
 				//INSTANTIATE QUESTION MARK
+				if(item.transform.parent.Find("?"))
+					Destroy(item.transform.parent.Find("?").gameObject);
 				GameObject img = new GameObject();
 				img.transform.SetParent(item.transform.parent);
 				img.AddComponent<Image>();
