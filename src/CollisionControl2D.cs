@@ -343,7 +343,7 @@ public class CollisionControl2D : MonoBehaviour {
                     if (hit.collider as BoxCollider2D && gameObject.layer != LayerMask.NameToLayer ("Obstacles") && gameObject.layer != LayerMask.NameToLayer ("Traps")) {
                         // While riding a platform, hits from the bottom horizontal ray do not stop
                         // movement.
-                        if (_currentPlatform == null || !(i == 0)) {
+                        if ((_currentPlatform == null || !(i == 0)) && hit.distance <= _rayLength) {
                             _preBounce = velocity.x;
                             velocity.x = (hit.distance - _skinWidth) * _dirX;
                             _bounceVel.x += _preBounce - velocity.x;
