@@ -107,6 +107,14 @@ public class CustomAd : MonoBehaviour
         string contentString = www.text;
         string oldContentString = System.IO.File.ReadAllText(localManifestPath);
 
+        List<object> jsonImages = Json.Deserialize(contentString) as List<object>;
+        if (jsonImages == null)
+        {
+            Debug.LogError("[CustomAd] Invalid manifest: " + contentString);
+            _downloaderFinished = true;
+            yield break;
+        }
+
         Debug.Log("[CustomAd] Server Manifest: " + contentString);
 
         // When the text is identical nothing is deleted, and downloadImage later skips every image
@@ -133,19 +141,24 @@ public class CustomAd : MonoBehaviour
         }
         _downloaderFinished = false;
 
-        List<object> jsonImages = Json.Deserialize(contentString) as List<object>;
-
         for (int i = 0; i < jsonImages.Count; i++)
         {
             var jsonNode = jsonImages[i] as Dictionary<string, object>;
+            if (jsonNode == null)
+            {
+                continue;
+            }
+            object fileObj, iconObj;
+            jsonNode.TryGetValue(jsonFilenameIndex, out fileObj);
+            jsonNode.TryGetValue(BTN_KEY, out iconObj);
 
             // Each entry needs both afilename (the banner) and xicon (the close icon). Each is
             // saved under a temp_ name and then copied to its real name.
-            yield return cachedTemp.StartCoroutine(downloadImage(jsonNode[jsonFilenameIndex] as string));
-            yield return cachedTemp.StartCoroutine(renameTemp(jsonNode[jsonFilenameIndex] as string));
+            yield return cachedTemp.StartCoroutine(downloadImage(fileObj as string));
+            yield return cachedTemp.StartCoroutine(renameTemp(fileObj as string));
 
-            yield return cachedTemp.StartCoroutine(downloadImage(jsonNode[BTN_KEY] as string));
-            yield return cachedTemp.StartCoroutine(renameTemp(jsonNode[BTN_KEY] as string));
+            yield return cachedTemp.StartCoroutine(downloadImage(iconObj as string));
+            yield return cachedTemp.StartCoroutine(renameTemp(iconObj as string));
         }
 
         Debug.Log("[CustomAd] Finished downloading all files.");
@@ -235,13 +248,19 @@ public class CustomAd : MonoBehaviour
         StartDownloader();
 
         // The MinValue default makes the first run pass the interval check. The value is written
-        // with DateTime.Now.ToString and read with DateTime.Parse, both using the current culture.
+        // with DateTime.Now.ToString and read with DateTime.TryParse, both using the current
+        // culture; a value that no longer parses counts as MinValue.
         string lastShown    = PlayerPrefs.GetString(LASTSHOWN_KEY, DateTime.MinValue.ToString());
         string lastShownFile= PlayerPrefs.GetString(LASTSHOWN_FILE);
 
         // showInterval is in minutes. With 60 and a last show 30 minutes ago, the object hides
         // itself.
-        if ( (float)((DateTime.Now - DateTime.Parse(lastShown)).TotalMinutes) < showInterval)
+        DateTime lastShownTime;
+        if (!DateTime.TryParse(lastShown, out lastShownTime))
+        {
+            lastShownTime = DateTime.MinValue;
+        }
+        if ( (float)((DateTime.Now - lastShownTime).TotalMinutes) < showInterval)
         {
             gameObject.SetActive(false);
             return;
