@@ -95,8 +95,8 @@ public class DailyBoostHandler : MonoBehaviour
     {
         if (_hasNotif)
         {
-            // Game time is paused before the ad plays. It resumes only through the success popup's
-            // callbacks below.
+            // Game time is paused before the ad plays. It resumes through the success popup's
+            // callbacks below, or directly when the ad does not succeed.
             this.gameObject.GetComponent<AppAds>().ShowVideoAd(adWatchSuccess, 2);
 
             this.gameObject.GetComponent<NotifIconHandler>().RemoveIcon();
@@ -148,6 +148,7 @@ public class DailyBoostHandler : MonoBehaviour
         else
         {
             Trace.Log("[AdHandler] REWARD FAILED");
+            unpause();
         }
 
         this.gameObject.GetComponent<NotifIconHandler>().RemoveIcon();
