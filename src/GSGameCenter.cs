@@ -10,7 +10,7 @@ using UnityEngine.SocialPlatforms.GameCenter;
 public class GSGameCenter : GSInterface
 {
     /// <summary>
-    /// Null until the first non-empty achievement load. IncrementAchievement returns early until
+    /// Null until the first achievement load. IncrementAchievement returns early until
     /// then.
     /// </summary>
     private Dictionary<string,IAchievement> _currentAchievements;
@@ -54,10 +54,11 @@ public class GSGameCenter : GSInterface
 
     void ProcessLoadedAchievements (IAchievement[] achievements) 
     {
-        // An empty result keeps the previous map, which may still be null.
+        // An empty result leaves an empty map.
         if(achievements.Length == 0)
         {
             Debug.Log ("Error: no achievements found");
+            _currentAchievements = new Dictionary<string,IAchievement>();
             return;
         }
 
@@ -85,14 +86,16 @@ public class GSGameCenter : GSInterface
             return;
         }
         
-        // Both indexers throw if the id is missing from the loaded set or from AchievementManager.
-        IAchievement achCurrent = _currentAchievements[id];
+        // The AchievementManager indexer throws if the id is missing. An id absent from the loaded
+        // set counts as no progress.
+        IAchievement achCurrent;
+        _currentAchievements.TryGetValue(id, out achCurrent);
         AchievementManager.AchievementData targetAchievement = AchievementManager.Instance.GetAchievements()[id];
-        // Progress as a fraction of the last tier. For example, progress 30 with a final tier of
-        // 120 gives 0.25.
-        float progressPercent = (float)targetAchievement.progress/(float)targetAchievement.tiers[targetAchievement.tiers.Count-1];
+        // Progress as a percentage of the last tier. For example, progress 30 with a final tier of
+        // 120 gives 25.
+        float progressPercent = 100f * (float)targetAchievement.progress/(float)targetAchievement.tiers[targetAchievement.tiers.Count-1];
         // Reports only when the value grows. A lower local value is never sent.
-        if(achCurrent.percentCompleted < progressPercent)
+        if((achCurrent == null ? 0.0 : achCurrent.percentCompleted) < progressPercent)
         {
             Social.ReportProgress(_achievementID[id], progressPercent, (bool result) => {
                 if (result)
