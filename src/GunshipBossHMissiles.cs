@@ -163,7 +163,9 @@ public class GunshipBossHMissiles : ShootBase
 		// the boss, so cancelling the boss's tweens, as its death handler does, leaves missiles
 		// already in flight homing.
 		LeanTween.delayedCall(gameObject, 2f, () => {
-			bullet.GetComponent<Bullet>().CancelHoming();
+			if (bullet != null) {
+				bullet.GetComponent<Bullet>().CancelHoming();
+			}
 		});
 
 		GOMacros.SetScale(bullet, 0.9f, 1f, 1f);
