@@ -53,9 +53,11 @@ public class GunshipBossPhases : MonoBehaviour
 		{
 			_guns.Activate(false);
 
-			// Missiles come on 3s after the guns go quiet.
+			// Missiles come on 3s after the guns go quiet, unless a later phase has started by then.
 			LeanTween.delayedCall(gameObject, 3, () => {
-				_missiles.Activate(true);
+				if (Phase == 2) {
+					_missiles.Activate(true);
+				}
 			});
 			
 			Phase++;
