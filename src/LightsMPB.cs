@@ -27,6 +27,7 @@ public class LightsMPB : MonoBehaviour {
         // Shifts IntensityFactor by up to IntensityRandom either way: 0.5 with 0.1 gives a value
         // between 0.4 and 0.6.
         IntensityFactor += Random.Range(-IntensityRandom, IntensityRandom);
+        updateMPB();
     }
 
     void Update()
