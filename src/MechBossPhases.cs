@@ -66,7 +66,7 @@ public class MechBossPhases : MonoBehaviour
             // cancelling its tweens also drops it.
             LeanTween.delayedCall(this.gameObject, 2f, delegate ()
             {
-                _missiles.Activate(true);
+                if (Phase == 2) _missiles.Activate(true);
             });
         }
 
@@ -80,6 +80,7 @@ public class MechBossPhases : MonoBehaviour
             LeanTween.delayedCall(this.gameObject, 2f, delegate ()
             {
                 // Adds one to the burst, which is 3 to 4 with the value from Awake.
+                if (Phase != 3) return;
                 _guns.Burst++;
                 _guns.Activate(true);
             });
@@ -96,7 +97,7 @@ public class MechBossPhases : MonoBehaviour
             _guns.Activate(false);
             LeanTween.delayedCall(this.gameObject, 2f, delegate ()
             {
-                _vMissiles.Activate(true);
+                if (Phase == 4) _vMissiles.Activate(true);
             });
         }
 
