@@ -33,7 +33,7 @@ public class NewsFeedLoader : MonoBehaviour
         try
         {
             Debug.Log("[NewsFeed] local Manifest: " + File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath));
-            json = Json.Deserialize(File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath)) as List<object>;
+            json = (Json.Deserialize(File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath)) as List<object>) ?? new List<object>();
         }
         catch(Exception)
         {
