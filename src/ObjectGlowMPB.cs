@@ -39,7 +39,7 @@ public class ObjectGlowMPB : MonoBehaviour {
         {
             // Only renderers whose shader name contains "Master" get the values, inactive children
             // included; other block values are kept.
-            if (renderer.material.shader.name.Contains("Master"))
+            if (renderer.sharedMaterial.shader.name.Contains("Master"))
             {
                 renderer.GetPropertyBlock(_mpb);
                 _mpb.SetColor("_GlowColor", GlowColor);
