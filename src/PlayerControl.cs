@@ -366,6 +366,12 @@ public class PlayerControl : MonoBehaviour {
 				JumpPadTracking.CurrentPos = touch.position;
 			}
 		}
+		if (!detect)
+		{
+			_touchToKeyJumpUp = _touchToKeyJump || _touchToKeyJumpDown;
+			_touchToKeyJumpDown = false;
+			_touchToKeyJump = false;
+		}
 	}
 	
 	void LateUpdate() {
