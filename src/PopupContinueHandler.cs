@@ -14,6 +14,7 @@ public class PopupContinueHandler : MonoBehaviour {
 	private GameObject _coins;
 	private Action _confirmCallback;
 	private Action _cancelCallback;
+	private bool _closing;
 
 	// Use this for initialization
 	void Awake () {
@@ -78,6 +79,10 @@ public class PopupContinueHandler : MonoBehaviour {
 	}
 
 	public void ClosePopup() {
+		if (_closing) {
+			return;
+		}
+		_closing = true;
         LeanTween.scale( _image, new Vector3( 0f, 0f, 0f ), 0.15f ).setOnComplete(
             () => {
 				if (_cancelCallback != null) {
@@ -111,6 +116,7 @@ public class PopupContinueHandler : MonoBehaviour {
 		// another choice.
 		if (didSucceed) {
 			Debug.Log("ON WATCH SUCCESS");
+			_closing = true;
 	        LeanTween.scale( _image, new Vector3( 0f, 0f, 0f ), 0.15f ).setOnComplete(
 	            () => {
 					if (_confirmCallback != null) {
@@ -135,8 +141,12 @@ public class PopupContinueHandler : MonoBehaviour {
 	}
 
 	public void OnPay() {
+		if (_closing) {
+			return;
+		}
 		// A continue costs 100 coins. With fewer, the coin shop opens and this popup stays open.
 		if (SaveManager.Instance.GetCoins() >= 100) {
+			_closing = true;
 			SaveManager.Instance.AddCoins(-100);
             AnalyticsManager.Instance.LogContinue(100, (int) GameManager.Instance.Mode, GameManager.Instance.GetGameModeLevel());
             AnalyticsManager.Instance.LogShopBuy(AnalyticsManager.ShopContinueCoins, AnalyticsManager.Instance.LevelsLabel(GameManager.Instance.GetGameModeLevel(), (int) GameManager.Instance.Mode), 100);
@@ -164,6 +174,10 @@ public class PopupContinueHandler : MonoBehaviour {
 	public void OnTicket() {
 		// There is no check for zero here. The Ticket button is hidden in OpenPopup when no
 		// tickets remain.
+		if (_closing) {
+			return;
+		}
+		_closing = true;
 		SaveManager.Instance.TicketsContinue--;
 
 		LeanTween.scale( _image, new Vector3( 0f, 0f, 0f ), 0.15f ).setOnComplete(
