@@ -31,6 +31,7 @@ public class PopupMovieHandler : MonoBehaviour {
 	private bool _cancelled;
 	private bool _didClose;
 	private Action _closeCallback;
+	private int _dialogIndex = -1;
 
 	void Awake () {
 		_image = this.gameObject.transform.Find("Image").gameObject;
@@ -124,6 +125,10 @@ public class PopupMovieHandler : MonoBehaviour {
 	}
 
 	private void onDialogEnd() {
+		// A dialog whose movie was already passed does not advance again.
+		if (_dialogIndex != _currentIndex) {
+			return;
+		}
 		onMovieEnd(null);
 	}
 
@@ -159,6 +164,7 @@ public class PopupMovieHandler : MonoBehaviour {
 		// The entry is used as a localisation key.
 		string msg = LocalizableText.getLocalTextAt(MovieDialog[_currentIndex]);
 		DialogBoxHandler dialog = DialogManager.Instance.CreateDialog(GameObject.Find("CanvasDialog"), "UI/Dialog/alienguy_ex1", msg);
+		_dialogIndex = _currentIndex;
 		dialog.AddCallback(onDialogEnd);
 
 		// The backdrop is transparent and ignores taps. Only Box responds, so dialogs advance
