@@ -186,10 +186,10 @@ public class PowerUpScreenHandler : MonoBehaviour
         count = 0;
         max = _rescuePowers.Count;
         int choice_1 = Random.Range(count, max);
-        // An index is redrawn if it is below RescIndex.Aliens and that character is unavailable,
+        // An index is redrawn if it is at or below RescIndex.Aliens and that character is unavailable,
         // or if it is already in AlienIndices or LockedAlienIndices. The loop only ends once an
         // eligible index comes up.
-        while (!SaveManager.CharacterAvailable(choice_1) && choice_1 < (int)RescIndex.Aliens
+        while (!SaveManager.CharacterAvailable(choice_1) && choice_1 <= (int)RescIndex.Aliens
                || GameManager.Instance.AlienIndices().Contains(choice_1)
                || GameManager.Instance.LockedAlienIndices().Contains(choice_1))
 		{
@@ -201,7 +201,7 @@ public class PowerUpScreenHandler : MonoBehaviour
         // The comparison is by name, not index, so the two slots of one stat (say 14 and 15) are
         // never offered side by side.
         while (_rescuePowers[choice_1].name == _rescuePowers[choice_2].name
-               || (!SaveManager.CharacterAvailable(choice_2) && choice_2 < (int)RescIndex.Aliens)
+               || (!SaveManager.CharacterAvailable(choice_2) && choice_2 <= (int)RescIndex.Aliens)
                || GameManager.Instance.AlienIndices().Contains(choice_2)
                || GameManager.Instance.LockedAlienIndices().Contains(choice_2))
 		{
@@ -212,7 +212,7 @@ public class PowerUpScreenHandler : MonoBehaviour
         int choice_3 = Random.Range(count, max);
         while (_rescuePowers[choice_1].name == _rescuePowers[choice_3].name
             || _rescuePowers[choice_2].name == _rescuePowers[choice_3].name
-            || (!SaveManager.CharacterAvailable(choice_3) && choice_3 < (int)RescIndex.Aliens)
+            || (!SaveManager.CharacterAvailable(choice_3) && choice_3 <= (int)RescIndex.Aliens)
             || GameManager.Instance.AlienIndices().Contains(choice_3)
             || GameManager.Instance.LockedAlienIndices().Contains(choice_3))
 		{
