@@ -36,7 +36,6 @@ public class PreloaderFinished : MonoBehaviour {
 		_pauseHandler.PauseGameTime(true);
 		GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(true);
 		yield return new WaitForSeconds(0.2f);
-		GameManager.Instance.ShowAchievements = false;
 		if (GameManager.Instance.ShowAchievements && GameObject.Find("CanvasUI").GetComponent<PreAchievementsHandler>() != null)
 		{
 			GameObject.Find("CanvasUI").GetComponent<PreAchievementsHandler>().OpenPopup();
