@@ -7,6 +7,7 @@ public class ReplayStart : MonoBehaviour
 
     void Awake()
     {
+        _icon = GetComponent<Image>();
         gameObject.SetActive(false);
     }
 
