@@ -683,7 +683,7 @@ public class RoomBehaviour : MonoBehaviour {
 			// Any Rooms-layer hit other than this room marks the candidate as leading toward
 			// another room.
 			bool occluded = false;
-			RaycastHit2D[] hits = Physics2D.RaycastAll(startPoint, startPoint + new Vector2(door.x, door.y), 60, (1 << LayerMask.NameToLayer("Rooms")));
+			RaycastHit2D[] hits = Physics2D.RaycastAll(startPoint, new Vector2(door.x, door.y), 60, (1 << LayerMask.NameToLayer("Rooms")));
 			foreach (RaycastHit2D h in hits)
 			{
 				if (h.collider.gameObject != gameObject)

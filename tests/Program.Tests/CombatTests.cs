@@ -182,7 +182,7 @@ public class CombatTests
 	[Fact]
 	public void TouchingRescuedUnitAddsChosenAllyToParty()
 	{
-		GameObject hero = StartEndlessRoom(1, 12);
+		GameObject hero = StartEndlessRoom(1, 5);
 
 		PickUpSelection rescue = UnityEngine.Object.FindObjectsOfType<PickUpSelection>().Single();
 		GameObject popup = GameObject.Find("CanvasTransition").transform.Find("Popup").gameObject;

@@ -35,7 +35,7 @@ public class EnemyTierTests
 			// An endless run started at level 12 as the skip-stage popup starts it: the level
 			// settings stepped up to there list every higher tier. The menu has set up the ad
 			// services (UISceneHandler.initAds), which the continue offer asks once the hero falls.
-			GameObject hero = CombatTests.StartEndlessRoom(0, 5, () =>
+			GameObject hero = CombatTests.StartEndlessRoom(0, 6, () =>
 			{
 				AdHandlerFuse.Instance.Initialize();
 				AdHandlerUnityAds.Instance.Initialize();

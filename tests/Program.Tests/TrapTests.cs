@@ -14,7 +14,7 @@ public class TrapTests
 	{
 		// The skip-stage popup (SkipStageHandler.OnSkip) leaves the levels to skip on the GameManager.
 		GameObject hero = null;
-		string[] errors = UnitWeaponTests.LoggedExceptions(() => hero = CombatTests.StartEndlessRoom(1, 2, () => GameManager.Instance.SkippedLevels = 16));
+		string[] errors = UnitWeaponTests.LoggedExceptions(() => hero = CombatTests.StartEndlessRoom(1, 4, () => GameManager.Instance.SkippedLevels = 16));
 		Assert.Empty(errors);
 		Assert.Equal(16, GameManager.Instance.CurrentLevel);
 		Assert.True(Vector3.Distance(GameObject.Find("Entrance").transform.position, hero.transform.position) < 3f);

@@ -183,9 +183,9 @@ public class UnitWeaponTests
 	[Fact]
 	public void HeldJumpFiresOneJetTrailOnHeroAndAlly()
 	{
-		// Seed 12 puts a rescued unit in the run; touching it opens the rescue popup, whose ally
+		// Seed 5 puts a rescued unit in the run; touching it opens the rescue popup, whose ally
 		// choice joins the party (PowerUpScreenHandler.selectPower).
-		GameObject hero = CombatTests.StartEndlessRoom(1, 12);
+		GameObject hero = CombatTests.StartEndlessRoom(1, 5);
 		hero.transform.position = UnityEngine.Object.FindObjectsOfType<PickUpSelection>().Single().transform.position;
 		EngineLoop.Run(0.5f);
 		string rescue = LocalizableText.getLocalTextAt("power_rescue");
