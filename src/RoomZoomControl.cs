@@ -146,8 +146,15 @@ public class RoomZoomControl : MonoBehaviour {
 
 			_camComponent.orthographicSize = zoom;
 		} else {
-			// Ending the zoom also drops the camera target, so the offset stops wherever
-			// SmoothDamp has reached.
+			// Ending the zoom also drops the camera target, after placing the offset at its
+			// configured value.
+			if (_camTarget != null) {
+				_prevOffset.x = _newOffX;
+				_prevOffset.y = _newOffY;
+				_camTarget.TargetOffset = _prevOffset;
+			}
+			_offsetInterpX = 0f;
+			_offsetInterpY = 0f;
 			_camTarget = null;
 			_willUpdate = false;
 		}
