@@ -219,6 +219,7 @@ public class ScrollFilmLayer : MonoBehaviour
         RectTransform[] _childRects = _contentLayer.GetComponentsInChildren<RectTransform>(); //子供のRectTrans
 
         _itemSize = 0;
+        _items.Clear();
 
         foreach (var _child in _childRects)
         {
@@ -399,7 +400,7 @@ public class ScrollFilmLayer : MonoBehaviour
         {
 
                 
-                _currentIndex = lastIndex();
+                _currentIndex = Mathf.Max(0, lastIndex());
                 _snapInf = true;
             
         }
@@ -490,6 +491,7 @@ public class ScrollFilmLayer : MonoBehaviour
     public void OnTouchBegan()
     {
         _contentStartPos = _contentTransform.anchoredPosition;
+        _contentEndPos = _contentStartPos;
         // A new touch cancels any running snap so the finger takes over.
         _snapH = false;
         _snapV = false;
