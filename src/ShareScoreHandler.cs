@@ -29,12 +29,12 @@ public class ShareScoreHandler : MonoBehaviour
     {
         AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
-        intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<AndroidJavaObject>("ACTION_SEND"));
+        intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
         
-        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<AndroidJavaObject>("EXTRA_SUBJECT"),"Test Sharing Subject");
-        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<AndroidJavaObject>("EXTRA_TITLE"),"Text Sharing Title");
-        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<AndroidJavaObject>("EXTRA_TEXT"),"Download the game on the Play Store!\nhttp://play.google.com/store/apps/details?id=com.vallalor.agentaliens");
+        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<string>("EXTRA_SUBJECT"),"Test Sharing Subject");
+        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<string>("EXTRA_TITLE"),"Text Sharing Title");
+        intentObject.Call<AndroidJavaObject>("putExtra",intentClass.GetStatic<string>("EXTRA_TEXT"),"Download the game on the Play Store!\nhttp://play.google.com/store/apps/details?id=com.vallalor.agentaliens");
 
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
