@@ -143,12 +143,19 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 
 		//create cooldown bar
 
-		if (gameObject.transform.Find("CooldownBar") == null) {
+		Transform existingBar = gameObject.transform.Find("CooldownBar");
+		if (existingBar == null) {
 			_cooldownBar = (GameObject)Instantiate(_bar);
 			_cooldownBar.name = "CooldownBar";
 
 			_cooldownBar.transform.SetParent(gameObject.transform);
 
+			_cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
+
+			initCooldownBar();
+		}
+		else {
+			_cooldownBar = existingBar.gameObject;
 			_cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
 
 			initCooldownBar();
