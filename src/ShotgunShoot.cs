@@ -318,12 +318,16 @@ public class ShotgunShoot : ShootBase {
 
 		float fromX = this.gameObject.transform.position.x + _spriteOffset.x;
 		float fromY = this.gameObject.transform.position.y + _spriteOffset.y;
-		Vector2 spriteoffset = TargetFunctions.getSpriteOffset(_currentTarget);
-		float toX = _currentTarget.transform.position.x + spriteoffset.x;
-		float toY = _currentTarget.transform.position.y + spriteoffset.y;
-		float dX = toX - fromX;
-		float dY = toY - fromY;
-		float angle = Mathf.Atan2(dY, dX);
+		float angle = Mathf.Deg2Rad * _clampedAngle;
+		if (_currentTarget != null)
+		{
+			Vector2 spriteoffset = TargetFunctions.getSpriteOffset(_currentTarget);
+			float toX = _currentTarget.transform.position.x + spriteoffset.x;
+			float toY = _currentTarget.transform.position.y + spriteoffset.y;
+			float dX = toX - fromX;
+			float dY = toY - fromY;
+			angle = Mathf.Atan2(dY, dX);
+		}
 		
 		// The random recoil only decides which way the sprite flips. Velocity below uses the
 		// snapped angle without recoil.
@@ -349,7 +353,7 @@ public class ShotgunShoot : ShootBase {
 	private void deflectBullet(GameObject target)
 	{
 		// Rewrites the bullet's ownership so it flies back at whoever fired it.
-		_deflected.Add(_currentTarget);
+		_deflected.Add(target);
 		
 		Bullet targetBullet = target.GetComponent<Bullet>();
 		
@@ -393,7 +397,7 @@ public class ShotgunShoot : ShootBase {
 	public override void OnBulletHit(Bullet bullet,GameObject target)
 	{
 
-		if (!_deflected.Contains(_currentTarget))
+		if (!_deflected.Contains(target))
 		{
 			deflectBullet(target);
 		}
