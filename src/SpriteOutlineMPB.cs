@@ -38,7 +38,7 @@ public class SpriteOutlineMPB : MonoBehaviour
 	{
 		foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
 		{
-			if (renderer.material.shader.name.Contains("Master"))
+			if (renderer.sharedMaterial.shader.name.Contains("Master"))
 			{
 				renderer.GetPropertyBlock(_mpb);
 				_mpb.SetColor("_OutlineColor", OutlineColor);
