@@ -161,6 +161,11 @@ public class VisionMesh : MonoBehaviour
             }
         }
 
+        // Edge vertices are ordered by angle across the sweep so the fan follows the outline.
+        float sweepMid = _facing - arc * 0.5f + arc / densityAngle * (densityAngle - 4);
+        _vertex.Sort((a, b) => Mathf.DeltaAngle(sweepMid, Mathf.Atan2(a.y, a.x) * Mathf.Rad2Deg)
+            .CompareTo(Mathf.DeltaAngle(sweepMid, Mathf.Atan2(b.y, b.x) * Mathf.Rad2Deg)));
+
         // Vertex 0 is the apex, and every triangle fans out from it.
         _vertex.Insert(0, new Vector3(0, 0, 0));
         _vArray = new Vector3[_vertex.Count];

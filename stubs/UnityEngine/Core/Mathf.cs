@@ -38,6 +38,8 @@ namespace UnityEngine
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		/// <summary>The shortest signed turn from current to target, in degrees, within -180..180.</summary>
+		public static float DeltaAngle(float current, float target) { float d = (float)(((target - current) % 360.0 + 360.0) % 360.0); return d > 180f ? d - 360f : d; }
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
