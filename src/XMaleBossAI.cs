@@ -331,7 +331,7 @@ public class XMaleBossAI : EnemyAIBase
 		} else if (_hasTarget && _resetTime == 0 && !isEnemy)
 		{
 			jumpChase();
-		} else {
+		} else if (_walkSpeed > 0 && _resetTime == 0) {
 			reverseWalk();
 		}
 	}
@@ -345,7 +345,7 @@ public class XMaleBossAI : EnemyAIBase
 		} else if (_hasTarget && _resetTime == 0 && !isEnemy)
 		{
 			jumpChase();
-		} else {
+		} else if (_walkSpeed < 0 && _resetTime == 0) {
 			reverseWalk();
 		}
 	}
