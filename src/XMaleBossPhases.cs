@@ -65,7 +65,7 @@ public class XMaleBossPhases : MonoBehaviour
 			// Each new weapon starts 2 s after the switch. The call is tied to gameObject so the
 			// cancel on death drops it.
 			LeanTween.delayedCall(gameObject, 2.0f, () => {
-				_shots.Activate(true);
+				if (Phase == 2) _shots.Activate(true);
 			});
 		}
 		if (Phase == 2 && _entity.GetPercHealth() <= 3.0F/5.0F)
@@ -75,7 +75,7 @@ public class XMaleBossPhases : MonoBehaviour
 			_movement.WillPlatform = true;
 			_shots.Activate(false);
 			LeanTween.delayedCall(gameObject, 2.0f, () => {
-				_guns.Activate(true);
+				if (Phase == 3) _guns.Activate(true);
 			});
 		}
 		if (Phase == 3 && _entity.GetPercHealth() <= 1.0F/3.0F)
