@@ -198,6 +198,7 @@ public class CarouselFilmLayer : MonoBehaviour
         RectTransform[] _childRects = _contentLayer.GetComponentsInChildren<RectTransform>(); //子供のRectTrans
 
         _itemSize = 0;
+        _items.Clear();
 
         foreach (var _child in _childRects)
         {
