@@ -98,6 +98,13 @@ public class NewsFeedDownloadRoutine : MonoBehaviour
         string contentString = www.text;
         string oldContentString = System.IO.File.ReadAllText(localManifestPath);
 
+        List<object> jsonText = Json.Deserialize(contentString) as List<object>;
+        if (jsonText == null)
+        {
+            Debug.LogError("[NewsFeed] Invalid manifest: " + contentString);
+            yield break;
+        }
+
         Debug.Log("[NewsFeed] Server Manifest: " + contentString);
 
         if (contentString == oldContentString)
@@ -129,8 +136,6 @@ public class NewsFeedDownloadRoutine : MonoBehaviour
                 }
             }
         }
-
-        List<object> jsonText = Json.Deserialize(contentString) as List<object>;
 
         for (int i = 0; i < jsonText.Count; i++)
         {
