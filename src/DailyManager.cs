@@ -295,7 +295,8 @@ public class DailyManager
             return new DateTime(last_ticks);
         }
 
-        return DateTime.Parse(last_net);
+        DateTime last_time;
+        return DateTime.TryParse(last_net, out last_time) ? last_time : DateTime.Now;
     }
 
     /// <summary>
