@@ -38,12 +38,15 @@ public class AdRewardTests
 	{
 		ShopTests.StartMenu("ads-skip");
 		AdButtonHandler button = FreeCoinsButton();
+		AudioManager.Instance.PlayBackground(AudioClip.Create("bgm", 44100, 1, 44100, false));
 
+		// The music paused for the ad plays again after a skipped one.
 		Advertisement.MakeReady(AppAdsSettings.RewardedZoneIdUnity, ShowResult.Skipped);
 		Refresh(button);
 		button.OnWatch();
 		EngineLoop.Run(0.5f);
 		Assert.Equal(0, SaveManager.Instance.GetCoins());
+		Assert.Contains(AudioManager.Instance.GetComponents<AudioSource>(), source => source.isPlaying);
 
 		// Fuse comes first; it needs a rewarded ad in the continue zone and an ad in a daily zone,
 		// and pays only when the reward comes before the ad closes.
@@ -105,11 +108,13 @@ public class AdRewardTests
 		EngineLoop.Run(0.5f);
 		Assert.Equal((1, 0, 99), (continued, quit, SaveManager.Instance.GetCoins()));
 
-		SaveManager.Instance.AddCoins(1);
+		// A second tap while the offer closes neither pays nor continues again.
+		SaveManager.Instance.AddCoins(101);
 		popup = OpenContinue(() => continued++, () => quit++);
 		popup.OnPay();
+		popup.OnPay();
 		EngineLoop.Run(0.5f);
-		Assert.Equal((2, 0, 0), (continued, quit, SaveManager.Instance.GetCoins()));
+		Assert.Equal((2, 0, 100), (continued, quit, SaveManager.Instance.GetCoins()));
 	}
 
 	// ---- set-up ----
