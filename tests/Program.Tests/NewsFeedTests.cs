@@ -208,6 +208,42 @@ public class NewsFeedTests
 			Assert.True(File.Exists(Path.Combine(data, "b.png")));
 			Assert.False(File.Exists(Path.Combine(data, "..", escape)));
 			Assert.False(File.Exists(Path.Combine(data, "..", "temp_" + escape)));
+
+			// An answer that is not a list of news changes nothing: the kept news keep their images.
+			File.WriteAllText(Path.Combine(server2, "newsdata.json"), "{\"error\": \"busy\"}");
+			EngineLoop.Reset();
+			new GameObject("NewsFeed").AddComponent<NewsFeedDownloader>();
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try { StepUntil(() => log.ToString().Contains("[NewsFeed]")); }
+			finally { Console.SetOut(console); }
+			Assert.Equal(second, File.ReadAllText(Path.Combine(data, "newsdata.json")));
+			Assert.True(File.Exists(Path.Combine(data, "b.png")));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_URL_REDIRECT", null);
+		}
+	}
+
+	[Fact]
+	public void NewsListOpensEmptyWhenTheFirstAnswerIsNotAList()
+	{
+		string server = Server(("newsdata.json", "{\"error\": \"busy\"}"));
+		try
+		{
+			string data = Start("news-not-a-list");
+			Redirect(NewsServer, server);
+			new GameObject("NewsFeed").AddComponent<NewsFeedDownloader>();
+			StepUntil(() => File.Exists(Path.Combine(data, "newsdata.json")));
+			EngineLoop.Run(0.5f);
+			Assert.Equal("", File.ReadAllText(Path.Combine(data, "newsdata.json")));
+
+			// The Daily screen's News still opens its list, holding only the links.
+			DailyTests.BuildScene();
+			DailyTests.OpenDailyScreen().DoNews();
+			Assert.Equal(new[] { "Links" }, NewsList().transform.Cast<Transform>().Select(t => t.name));
 		}
 		finally
 		{
