@@ -344,6 +344,11 @@ public class RulesUiTests
 		Assert.Equal("x1", content.Find("2/Image/AlienTicket(Clone)").GetComponent<Text>().text);
 		Assert.NotNull(content.Find("1/?"));
 		Assert.Null(content.Find("0/Image/AlienTicket(Clone)"));
+		// Refreshed as an unlock refreshes it (CharInfoHandler), each portrait keeps one ticket or help mark.
+		content.parent.parent.GetComponent<CharacterScrollerHandler>().UpdateLocked();
+		EngineLoop.Step(Frame);
+		Assert.Single(content.Find("2/Image").Cast<Transform>(), t => t.name == "AlienTicket(Clone)");
+		Assert.Single(content.Find("1").Cast<Transform>(), t => t.name == "?");
 
 		// Return (UIStart) starts the chosen unit's campaign: back to the map.
 		Input.Press(KeyCode.Return);
