@@ -22,7 +22,7 @@ public class DailyScreenHandler : MonoBehaviour {
     private void checkLogin()
     {
         // A value of 2 counts as done. Any other value updates the login and shows its popup.
-        if (DailyManager.Instance.DidDailyLogin != 2)
+        if (DailyManager.Instance.DidDailyLogin != LoginStatus.LoggedInThisDay)
         {
             DailyManager.Instance.UpdateDailyLogin();
             DailyManager.Instance.PopupDailyLogin();
@@ -31,7 +31,7 @@ public class DailyScreenHandler : MonoBehaviour {
 
     private void checkNotifs()
     {
-        if (DailyManager.Instance.DidDailyLogin != 2)
+        if (DailyManager.Instance.DidDailyLogin != LoginStatus.LoggedInThisDay)
         {
 	        // Both branches call RemoveIcon first, so each refresh starts with no icon. clock
 	        // calls this every second.
@@ -44,9 +44,9 @@ public class DailyScreenHandler : MonoBehaviour {
         }
 
         // The quest icon stays while any one of the three quests is not at 2.
-        if (DailyManager.Instance.DidDailyCollect != 2 || 
-            DailyManager.Instance.DidDailyEndless != 2 || 
-            DailyManager.Instance.DidDailyStory != 2)
+        if (DailyManager.Instance.DidDailyCollect != LoginStatus.LoggedInThisDay || 
+            DailyManager.Instance.DidDailyEndless != LoginStatus.LoggedInThisDay || 
+            DailyManager.Instance.DidDailyStory != LoginStatus.LoggedInThisDay)
         {
 	        gameObject.transform.Find("DailyQuests").GetComponent<NotifIconHandler>().RemoveIcon();
 	        gameObject.transform.Find("DailyQuests").GetComponent<NotifIconHandler>().AddIcon();

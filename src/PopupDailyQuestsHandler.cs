@@ -50,7 +50,7 @@ public class PopupDailyQuestsHandler : MonoBehaviour {
 
 			if (cleared == 1) {
 				// The state becomes 2 before paying, so the reward is granted only on this pass.
-				cleared = 2;
+				cleared = LoginStatus.LoggedInThisDay;
                 GameObject pop = (GameObject)MonoBehaviour.Instantiate(AssetManager.Instance.Load("Particles/GalakZ/StarPop"), new Vector3(0f, 0f, -20f), new Quaternion());
                 pop.transform.SetParent(questObj.transform, false);
                 GOMacros.SetScale(pop, 1f, 1f, 1f);

@@ -288,7 +288,7 @@ public class PowerUpScreenHandler : MonoBehaviour
 	{
         Debug.Log("DISPLAY " + i);
         // Ally text takes the name from SaveManager.CharData, not from the list entry.
-        if (i <= 13)
+        if (i <= (int)RescIndex.Aliens)
 		{
             SaveManager.CharacterData c = SaveManager.Instance.CharData[i];
             text.text = LocalizableText.getLocalTextAt("power_rescue") + c.name;
@@ -374,7 +374,7 @@ public class PowerUpScreenHandler : MonoBehaviour
             return;
         _didTake = true;
 		
-		if (i <= 13)
+		if (i <= (int)RescIndex.Aliens)
         {
             // The new ally spawns at the owner's position under GameStage, takes no player or
             // touch input, and joins the owner's clone list. ResetEntity runs after it is set up.
