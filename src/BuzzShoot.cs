@@ -71,7 +71,7 @@ public class BuzzShoot : ShootBase
         if (SaveManager.Instance.GetUpgradeForUnit(10, 3) > 0)
         {
             // Adds the upgrade level itself, so level 3 gives BulletHP 2 + 3 = 5.
-            BulletHP += (int)SaveManager.Instance.GetUpgradeForUnit(10, 3);
+            BulletHP += SaveManager.Instance.GetUpgradeForUnit(10, 3);
         }
 
         base.Awake();

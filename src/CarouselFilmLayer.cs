@@ -526,7 +526,7 @@ public class CarouselFilmLayer : MonoBehaviour
             _width = _viewTransform.rect.width / PageSize;
         }
 
-        float _num = (float)_dis / (float)_width; //1アイテムの大きさで割ったらいくつ分指が移動したか
+        float _num = _dis / _width; //1アイテムの大きさで割ったらいくつ分指が移動したか
 
         //条件揃えて起動させる
 

@@ -406,7 +406,7 @@ public class CollisionControl2D : MonoBehaviour {
             // Cleared every step. Riding continues only while a hit or SetPlatform sets it again.
             _currentPlatform = null;
         }
-        _rigidBody.MovePosition ((Vector2)_rigidBody.position + (Vector2)velocity + _platformDiffs);
+        _rigidBody.MovePosition (_rigidBody.position + (Vector2)velocity + _platformDiffs);
     }
 
     public void SetPlatform (ObstacleMove obj) {

@@ -485,7 +485,7 @@ public class Entity : MonoBehaviour, IPreloadable {
         position.y+=Random.Range(-2,3);
         
         GameObject clone;
-        clone = Instantiate(_clone,position,transform.rotation)as GameObject;
+        clone = Instantiate(_clone,position,transform.rotation);
         clone.GetComponent<Entity>().timeOut=3;
         clone.GetComponent<CollisionControl2D> ().setUseGravity (false);
     }

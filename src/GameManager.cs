@@ -657,7 +657,7 @@ public class GameManager{
 		
 		BossRushList.Add(next);
 
-		return (float)next * 0.2f;
+		return next * 0.2f;
 	}
 
 	public void StartNewSurvivalGame()

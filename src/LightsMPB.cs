@@ -17,7 +17,7 @@ public class LightsMPB : MonoBehaviour {
 
     void Awake()
     {
-        _renderer = gameObject.GetComponent<Renderer>() as Renderer;
+        _renderer = gameObject.GetComponent<Renderer>();
         _mpb = new MaterialPropertyBlock();
         updateMPB();
     }
@@ -48,7 +48,7 @@ public class LightsMPB : MonoBehaviour {
         }
         if (_renderer == null)
         {
-            _renderer = gameObject.GetComponent<Renderer>() as Renderer;
+            _renderer = gameObject.GetComponent<Renderer>();
         }
         // The existing block is read first so values set by others survive.
         _renderer.GetPropertyBlock(_mpb);

@@ -952,7 +952,7 @@ public class RoomBehaviour : MonoBehaviour {
 
 		List<int> heights = new List<int>();
 
-		for (int i = 0; i < (float)Size.x / 1.5f - 2; i++)
+		for (int i = 0; i < Size.x / 1.5f - 2; i++)
 		{
 			heights.Add(Random.Range(0, 4));
 		}

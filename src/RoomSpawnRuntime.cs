@@ -133,7 +133,7 @@ public class RoomSpawnRuntime : MonoBehaviour {
 
 		// spawnPos is an offset from the room's position, not a world position.
 		spawnPos.y += 0.35f;
-		Collider2D[] colliding = Physics2D.OverlapCircleAll ((Vector2)(spawnPos + gameObject.transform.position), 1f, 1 << LayerMask.NameToLayer ("Destructibles"));
+		Collider2D[] colliding = Physics2D.OverlapCircleAll (spawnPos + gameObject.transform.position, 1f, 1 << LayerMask.NameToLayer ("Destructibles"));
 		foreach(Collider2D each in colliding) {
 			if (each.gameObject.GetComponent<Crate> ()) {
 				// Lift the spawn above a nearby crate.

@@ -28,7 +28,7 @@ public class RoulleteAnimator : MonoBehaviour
     void Awake () 
     {
         _spinner = gameObject.transform.Find("Spinner").gameObject;
-        _spinTransform = _spinner.GetComponent<RectTransform>() as RectTransform;
+        _spinTransform = _spinner.GetComponent<RectTransform>();
 
         _pieces = new List<Image>();
         GameObject _wheel = gameObject.transform.Find("Wheel").gameObject;
@@ -163,7 +163,7 @@ public class RoulleteAnimator : MonoBehaviour
         
         // z is in [0, 360), so this stays in [0, 360) and the index lands in 0..5. Example: z 300
         // gives 270, then floor 4, then piece 1.
-        SpinSelect = (float)_spinTransform.eulerAngles.z - (30.0f);
+        SpinSelect = _spinTransform.eulerAngles.z - (30.0f);
 
         if(SpinSelect < 0)
             SpinSelect += 360;

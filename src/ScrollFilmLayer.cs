@@ -543,7 +543,7 @@ public class ScrollFilmLayer : MonoBehaviour
             _width = _viewTransform.rect.height / PageSize;
         }
 
-        float _num = (float)_dis / (float)_width; //1アイテムの大きさで割ったらいくつ分指が移動したか
+        float _num = _dis / _width; //1アイテムの大きさで割ったらいくつ分指が移動したか
 
         //条件揃えて起動させる
 

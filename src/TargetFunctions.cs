@@ -75,7 +75,7 @@ public static class TargetFunctions {
         targetmask |= (1 << LayerMask.NameToLayer("Obstacles"));
         targetmask |= go.getTargetMask();
         RaycastHit2D[] hits = Physics2D.RaycastAll(source
-        ,new Vector2((float) (Mathf.Cos(angle * Mathf.Deg2Rad) * length), (float) (Mathf.Sin(angle * Mathf.Deg2Rad) * length))
+        ,new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad) * length, Mathf.Sin(angle * Mathf.Deg2Rad) * length)
         , length
         , targetmask);
         // Only the first hit is examined. It counts only when it is not on an obstacle or
