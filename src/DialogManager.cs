@@ -57,23 +57,23 @@ public class DialogManager
     		_pauseHandler = null;
     	}
 
-    	GameObject null_dialog = (GameObject)GameObject.Instantiate(AssetManager.Instance.Load("UI/Dialog/Dialog"));
+    	GameObject dialog = (GameObject)GameObject.Instantiate(AssetManager.Instance.Load("UI/Dialog/Dialog"));
 
-        GameObject dialog_image = null_dialog.transform.Find("Box").Find("Avatar").gameObject;
-        GameObject dialog_text = null_dialog.transform.Find("Box").Find("Text").gameObject;
+        GameObject dialog_image = dialog.transform.Find("Box").Find("Avatar").gameObject;
+        GameObject dialog_text = dialog.transform.Find("Box").Find("Text").gameObject;
 
         dialog_image.GetComponent<Image>().sprite     = AssetManager.Instance.LoadSprite(portrait);
         dialog_text.GetComponent<Text>().text         = message;
 
-        null_dialog.transform.localScale = new Vector3(1, 1, 1);
-        null_dialog.transform.SetParent(parent.transform, false);
+        dialog.transform.localScale = new Vector3(1, 1, 1);
+        dialog.transform.SetParent(parent.transform, false);
 
         // The first dialog shows at once. Later ones stay hidden until the dialogs before them are
         // unloaded. Dialogs destroyed with their scene while still open leave the stack first.
         DialogStack.RemoveAll(d => d == null);
         if(DialogStack.Count == 0)
         {
-        	DialogStack.Add(null_dialog);
+        	DialogStack.Add(dialog);
         	if(_pauseHandler != null)
             {
             }
@@ -81,11 +81,11 @@ public class DialogManager
         }
         else
         {
-        	DialogStack.Add(null_dialog);
-        	null_dialog.SetActive(false);
+        	DialogStack.Add(dialog);
+        	dialog.SetActive(false);
         }
 
-        return null_dialog.GetComponent<DialogBoxHandler>();
+        return dialog.GetComponent<DialogBoxHandler>();
     }
 
 	/// <summary>

@@ -118,9 +118,9 @@ public class DroneBossAllDir : ShootBase
 		float posx = this.gameObject.transform.position.x + this._spriteOffset.x;
 		float posy = this.gameObject.transform.position.y + this._spriteOffset.y;
 		Vector2 offset = TargetFunctions.getSpriteOffset(this._currentTarget);
-		float deltax = this._currentTarget.transform.position.x + offset.x;
-		float deltay = this._currentTarget.transform.position.y + offset.y;
-		float angle = Mathf.Atan2(deltay - posy, deltax - posx);
+		float targetX = this._currentTarget.transform.position.x + offset.x;
+		float targetY = this._currentTarget.transform.position.y + offset.y;
+		float angle = Mathf.Atan2(targetY - posy, targetX - posx);
 
 		// Only the sign of the cosine is used: the muzzle x offset is mirrored to the side the
 		// target is on.

@@ -85,9 +85,9 @@ public class DroneBossLaser : ShootBase
 		float posx = this.gameObject.transform.position.x + this._spriteOffset.x;
 		float posy = this.gameObject.transform.position.y + this._spriteOffset.y;
 		Vector2 offset = TargetFunctions.getSpriteOffset(this._currentTarget);
-		float deltax = this._currentTarget.transform.position.x + offset.x;
-		float deltay = this._currentTarget.transform.position.y + offset.y;
-		float angle = Mathf.Atan2(deltay - posy, deltax - posx);
+		float targetX = this._currentTarget.transform.position.x + offset.x;
+		float targetY = this._currentTarget.transform.position.y + offset.y;
+		float angle = Mathf.Atan2(targetY - posy, targetX - posx);
 
 		// Mirrors the muzzle x offset toward the target side, using only the sign of the cosine.
 		posx = this._spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));

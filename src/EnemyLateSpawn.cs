@@ -61,9 +61,9 @@ public class EnemyLateSpawn : MonoBehaviour {
 		// velocity 6 and knockback. Each player collider needs CollisionControl2D and CharControl.
 		Collider2D[] cols = Physics2D.OverlapCircleAll(gameObject.transform.position, 2.0f, 1 << LayerMask.NameToLayer("Players"));
 		foreach(Collider2D c in cols) {
-			float a = GOMacros.getAngleTo(gameObject, c.gameObject);
-			float s = Mathf.Sign(Mathf.Cos(Mathf.Deg2Rad * a));
-			c.gameObject.GetComponent<CollisionControl2D>().setVelocityX(s * 4.0f);
+			float angle = GOMacros.getAngleTo(gameObject, c.gameObject);
+			float sign = Mathf.Sign(Mathf.Cos(Mathf.Deg2Rad * angle));
+			c.gameObject.GetComponent<CollisionControl2D>().setVelocityX(sign * 4.0f);
 			c.gameObject.GetComponent<CollisionControl2D>().setVelocityY(6.0f);
 			c.gameObject.GetComponent<CharControl>().AddKnockback(0.5f);
 		}

@@ -52,11 +52,11 @@ public class EnemyLocator : MonoBehaviour
             this.gameObject.transform.eulerAngles = newAngle;
             this.gameObject.GetComponent<RectTransform>().anchoredPosition = edgeOfView(_screenArea, newAngle.z);
 
-            // Despite its name, this is true when no camera renders the target; the arrow shows
-            // only for off-screen targets more than 10 units away.
-            bool isVisible = !Target.GetComponentInChildren<Renderer>().isVisible;
-            isVisible &= GOMacros.getDistanceTo(Target, Camera) > 10;
-            this.gameObject.GetComponent<Image>().enabled = isVisible;
+            // True when no camera renders the target; the arrow shows only for off-screen targets
+            // more than 10 units away.
+            bool showArrow = !Target.GetComponentInChildren<Renderer>().isVisible;
+            showArrow &= GOMacros.getDistanceTo(Target, Camera) > 10;
+            this.gameObject.GetComponent<Image>().enabled = showArrow;
         }
 
         if (AutoUpdate && !targetAlive) {

@@ -683,10 +683,10 @@ public class GameManager{
 	private void loadSurvivalRoom()
 	{
 		// The int Random.Range excludes its upper bound, so this picks arena 1 to 7.
-		int previousLvl = UnityEngine.Random.Range(1, 8);
+		int arena = UnityEngine.Random.Range(1, 8);
 
-        AnalyticsService.Manager.LogScreenEnter("SectorSurvival" + previousLvl);
-		SceneManager.LoadScene("AgentAliens/Sectors/Arena/AL" + previousLvl);
+        AnalyticsService.Manager.LogScreenEnter("SectorSurvival" + arena);
+		SceneManager.LoadScene("AgentAliens/Sectors/Arena/AL" + arena);
 	}
 
     private void replaceSurvivalTiles()

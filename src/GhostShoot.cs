@@ -25,10 +25,10 @@ public class GhostShoot : ShootBase
         if (!GameManager.Instance.GameStarted)
         {
             //Preload Particle
-            GameObject particle3;
-            particle3 = (GameObject)Instantiate(_particleHit);
-            Destroy(particle3.GetComponent<AudioSource>());
-            Destroy(particle3, 0.016f);
+            GameObject particle;
+            particle = (GameObject)Instantiate(_particleHit);
+            Destroy(particle.GetComponent<AudioSource>());
+            Destroy(particle, 0.016f);
         }
     }
 
@@ -159,10 +159,10 @@ public class GhostShoot : ShootBase
         // Ends once the CollisionControl2D is destroyed.
         while (obj != null)
         {
-            float freq = obj.GetVelocity().magnitude;
+            float speed = obj.GetVelocity().magnitude;
             angle -= 4 * multiplier * sign;
-            obj.setVelocityX(freq * Mathf.Cos(angle * Mathf.Deg2Rad));
-            obj.setVelocityY(freq * Mathf.Sin(angle * Mathf.Deg2Rad));
+            obj.setVelocityX(speed * Mathf.Cos(angle * Mathf.Deg2Rad));
+            obj.setVelocityY(speed * Mathf.Sin(angle * Mathf.Deg2Rad));
             if (i++ > 30)
             {
                 i = 0;
@@ -221,8 +221,8 @@ public class GhostShoot : ShootBase
     private void deflectBullet(GameObject target)
     {
         //Modify Trail
-        GameObject glow2 = target.transform.Find("Glow").gameObject;
-        GOMacros.SetColor(glow2, 0, 255, 0, 128);
+        GameObject glow = target.transform.Find("Glow").gameObject;
+        GOMacros.SetColor(glow, 0, 255, 0, 128);
 
         var smoke = target.GetComponent<Bullet>().ParticleSmoke;
         ParticleSystem.EmissionModule einSmoke = smoke.emission;

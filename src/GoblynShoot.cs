@@ -27,15 +27,15 @@ public class GoblynShoot : ShootBase
         if (!GameManager.Instance.GameStarted)
         {
             //Preload Particle
-            GameObject particle3;
-            particle3 = (GameObject)Instantiate(_particleHit);
-            Destroy(particle3.GetComponent<AudioSource>());
-            Destroy(particle3, 0.016f);
+            GameObject hitCopy;
+            hitCopy = (GameObject)Instantiate(_particleHit);
+            Destroy(hitCopy.GetComponent<AudioSource>());
+            Destroy(hitCopy, 0.016f);
 
-            GameObject particle4;
-            particle4 = (GameObject)Instantiate(_particleBlast);
-            Destroy(particle4.GetComponent<AudioSource>());
-            Destroy(particle4, 0.016f);
+            GameObject blastCopy;
+            blastCopy = (GameObject)Instantiate(_particleBlast);
+            Destroy(blastCopy.GetComponent<AudioSource>());
+            Destroy(blastCopy, 0.016f);
         }
     }
 

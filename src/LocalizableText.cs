@@ -103,10 +103,10 @@ public class LocalizableText : MonoBehaviour {
 			_translationData = new Dictionary<string, Dictionary<string, string>>();
             TextAsset txtAsset = Resources.Load(_jsonPath) as TextAsset;
 			string jsonString = txtAsset.ToString();
-            var dict = Json.Deserialize(jsonString) as List<object>;
+            var rows = Json.Deserialize(jsonString) as List<object>;
             
 
-            foreach (object d in dict)
+            foreach (object d in rows)
             {
                 Dictionary<string, object> data = d as Dictionary<string, object>;
                 string key = data["key"] as string;

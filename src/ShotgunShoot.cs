@@ -82,15 +82,15 @@ public class ShotgunShoot : ShootBase {
 				obj.GetComponent<Entity>().TakeDamage(Damage,
 				                                      ShootBase.CreateDummy(this.gameObject),
 				                                      gameObject);
-				GameObject particleQ = GameObject.Instantiate(_particleHit, this.gameObject.transform.position, this.gameObject.transform.rotation) as GameObject;
-				particleQ.transform.SetParent(obj.transform);
-				particleQ.transform.localPosition = TargetFunctions.getSpriteOffset(obj.gameObject);
-				particleQ.name = "BulletDestroyParticle";
-				ParticleSystem particle2 = particleQ.GetComponent<ParticleSystem>();
-				ModifyImpact(particle2);
-				particle2.Play();
-				particle2.GetComponent<Renderer>().sortingLayerName = "Animations";
-				particleQ.AddComponent<ParticleAutoDestroy>();
+				GameObject hitParticle = GameObject.Instantiate(_particleHit, this.gameObject.transform.position, this.gameObject.transform.rotation) as GameObject;
+				hitParticle.transform.SetParent(obj.transform);
+				hitParticle.transform.localPosition = TargetFunctions.getSpriteOffset(obj.gameObject);
+				hitParticle.name = "BulletDestroyParticle";
+				ParticleSystem hitSystem = hitParticle.GetComponent<ParticleSystem>();
+				ModifyImpact(hitSystem);
+				hitSystem.Play();
+				hitSystem.GetComponent<Renderer>().sortingLayerName = "Animations";
+				hitParticle.AddComponent<ParticleAutoDestroy>();
 
 				DoKnockback(this.gameObject, obj.gameObject, 6, 6, 0.1f);
 			}
@@ -536,13 +536,13 @@ public class ShotgunShoot : ShootBase {
 	
 	private IEnumerator fadeColor(SpriteRenderer sprite)
 	{
-		int SPCint = 255;
-		// SPCint falls by 7 every 16 ms or so, passing zero after 37 steps, about 0.6 s. The null
+		int alpha = 255;
+		// alpha falls by 7 every 16 ms or so, passing zero after 37 steps, about 0.6 s. The null
 		// check stops the loop if the object is destroyed first.
 		while (sprite != null && sprite.color.a > 0)
 		{
-			SPCint -= 7;
-			GOMacros.SetColor(sprite.gameObject, 255, 255, 255, SPCint);
+			alpha -= 7;
+			GOMacros.SetColor(sprite.gameObject, 255, 255, 255, alpha);
 			yield return new WaitForSeconds( 0.016f );
 		}
 	}

@@ -117,12 +117,12 @@ public class SniperShoot : ShootBase {
 		AudioManager.Instance.PlayOneShot(_fireAudio, 0.5f);
 		bullet.transform.RotateAroundLocal(Vector3.forward, Mathf.PI/-2);
 		
-		Bullet q = bullet.GetComponent<Bullet>();
-		q.SpriteAngle = -90;
-		q.Anim.enabled = true;
-		q.Anim.runtimeAnimatorController = _bulletAnimator;
+		Bullet bulletScript = bullet.GetComponent<Bullet>();
+		bulletScript.SpriteAngle = -90;
+		bulletScript.Anim.enabled = true;
+		bulletScript.Anim.runtimeAnimatorController = _bulletAnimator;
 		
-		ParticleSystem ps = q.ParticleSmoke;
+		ParticleSystem ps = bulletScript.ParticleSmoke;
 		ParticleSystem.EmissionModule em = ps.emission;
 		
 		// Dense red smoke and trail give this rifle its own look on the shared bullet prefab.
@@ -130,7 +130,7 @@ public class SniperShoot : ShootBase {
 		ps.startColor = new Color(1f, 0f, 0f, 1f);
 		ps.startSize = 0.8f;
 		
-		q.ParticleTrail.startColor = new Color(1f, 0f, 0f, 1f);
+		bulletScript.ParticleTrail.startColor = new Color(1f, 0f, 0f, 1f);
 
 		GameObject GlowO = bullet.transform.Find("Glow").gameObject;
 		// Moves the glow 0.5 along the bullet's local x. Alpha 128 makes it half opaque.

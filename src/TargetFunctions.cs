@@ -41,10 +41,10 @@ public static class TargetFunctions {
             return isBox
                 && target.gameObject.tag == "Player";
         if (go.tag == "Player") {
-            var rb = target.gameObject.GetComponent<Bullet>();
+            var bullet = target.gameObject.GetComponent<Bullet>();
             bool isAlive = target.gameObject.GetComponent<Entity>() != null
                 && target.gameObject.GetComponent<Entity>().enabled;
-            bool isValid = target.gameObject.tag == "Enemy" || ((rb != null) && rb.Source != null && rb.Source.tag == "Enemy" && intercept);
+            bool isValid = target.gameObject.tag == "Enemy" || ((bullet != null) && bullet.Source != null && bullet.Source.tag == "Enemy" && intercept);
             return isBox
                 && (isAlive
                 || isValid);

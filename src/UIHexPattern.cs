@@ -63,21 +63,21 @@ public class UIHexPattern : MonoBehaviour
         _glow.GetComponent<RectTransform>().anchorMax = new Vector2(1, 1);
         // The glow is 66 wider and 5 taller than the parent and shifted up 15.
         _glow.GetComponent<RectTransform>().sizeDelta = new Vector2(66, 5);
-        Image hexImage = _glow.GetComponent<Image>();
-        hexImage.sprite = Resources.Load<Sprite>("Particles/GalakZ/glow");
-        hexImage.material = AssetManager.Instance.LoadMaterial("Particles/GalakZ/glow");
+        Image glowImage = _glow.GetComponent<Image>();
+        glowImage.sprite = Resources.Load<Sprite>("Particles/GalakZ/glow");
+        glowImage.material = AssetManager.Instance.LoadMaterial("Particles/GalakZ/glow");
         if (GreenGlow)
         {
-            hexImage.color = new Color(0, 181.05f / 255.0f, 137.7f / 255.0f, 0.5f);
+            glowImage.color = new Color(0, 181.05f / 255.0f, 137.7f / 255.0f, 0.5f);
         }
         else if(RedGlow)
         {
-            hexImage.color = new Color(181.05f / 255.0f, 0, 0, 0.5f);
+            glowImage.color = new Color(181.05f / 255.0f, 0, 0, 0.5f);
         }
         else if(YellowGlow)
         {
-            hexImage.color = new Color(255.0f / 255.0f,153/255.0f, 0, 0.5f);
+            glowImage.color = new Color(255.0f / 255.0f,153/255.0f, 0, 0.5f);
         }
-        hexImage.raycastTarget = false;
+        glowImage.raycastTarget = false;
     }
 }

@@ -98,22 +98,22 @@ public class XMaleBossMissile : ShootBase
 
 	public override void OnBeforeShoot(Vector3 origin)
 	{
-		float bx = gameObject.transform.position.x + _spriteOffset.x;
-        float by = gameObject.transform.position.y + _spriteOffset.y;
+		float fromX = gameObject.transform.position.x + _spriteOffset.x;
+        float fromY = gameObject.transform.position.y + _spriteOffset.y;
         Vector2 targetSpriteOffset = TargetFunctions.getSpriteOffset(_currentTarget);
-        float cx = _currentTarget.transform.position.x + targetSpriteOffset.x;
-        float cy = _currentTarget.transform.position.y + targetSpriteOffset.y;
+        float targetX = _currentTarget.transform.position.x + targetSpriteOffset.x;
+        float targetY = _currentTarget.transform.position.y + targetSpriteOffset.y;
         
-        float angle = Mathf.Atan2(cy - by, cx - bx);
+        float angle = Mathf.Atan2(targetY - fromY, targetX - fromX);
         
         // The origin x is mirrored to the target's side: a negative cosine puts the muzzle on the
         // left.
-        bx = _spriteOffset.x + (origin.x * Mathf.Sign(Mathf.Cos(angle)));
-        by = _spriteOffset.y + (origin.y);
+        fromX = _spriteOffset.x + (origin.x * Mathf.Sign(Mathf.Cos(angle)));
+        fromY = _spriteOffset.y + (origin.y);
 
 		GameObject newShootParticle = Instantiate(_particleShoot) as GameObject;
         newShootParticle.transform.SetParent(gameObject.transform);
-        newShootParticle.transform.localPosition = new Vector3(bx, by);
+        newShootParticle.transform.localPosition = new Vector3(fromX, fromY);
         newShootParticle.name = "EnemyShootParticle";
         ParticleSystem pc = newShootParticle.GetComponent<ParticleSystem>();
         pc.Play();
@@ -180,8 +180,8 @@ public class XMaleBossMissile : ShootBase
 	/// </summary>
 	private void energyBlast(Bullet bullet)
 	{
-		int layer = TargetFunctions.getTargetMask(gameObject);
-		var objects = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), _aoe, layer);
+		int targetMask = TargetFunctions.getTargetMask(gameObject);
+		var objects = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), _aoe, targetMask);
 		foreach (Collider2D obj in objects)
 		{
 			if (obj.GetComponent<Entity>() != null)
