@@ -240,16 +240,16 @@ public class FusePoweredDelegate
 		// A readiness check also starts preloads for zones that have no ad.
 		PreloadAd();
 
-		bool returnBool = false;
+		bool anyDailyReady = false;
 
 		foreach (string zone in _zonesDaily)
 		{
-			returnBool = returnBool || FuseSDK.IsAdAvailableForZoneID(zone);
+			anyDailyReady = anyDailyReady || FuseSDK.IsAdAvailableForZoneID(zone);
 		}
 
 		// Ready requires at least one daily zone with an ad and a rewarded ad in the continue
 		// zone.
-		return FuseSDK.ZoneHasRewarded(_zoneContinue) && returnBool;
+		return FuseSDK.ZoneHasRewarded(_zoneContinue) && anyDailyReady;
 	}
 
 

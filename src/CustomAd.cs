@@ -102,7 +102,7 @@ public class CustomAd : MonoBehaviour
 
         yield return new UnityEngine.WaitForEndOfFrame();
 
-        var cachedTemp = _customAdDownloader.GetComponent<CustomAdDownloader>();
+        var downloader = _customAdDownloader.GetComponent<CustomAdDownloader>();
 
         string contentString = www.text;
         string oldContentString = System.IO.File.ReadAllText(localManifestPath);
@@ -154,11 +154,11 @@ public class CustomAd : MonoBehaviour
 
             // Each entry needs both afilename (the banner) and xicon (the close icon). Each is
             // saved under a temp_ name and then copied to its real name.
-            yield return cachedTemp.StartCoroutine(downloadImage(fileObj as string));
-            yield return cachedTemp.StartCoroutine(renameTemp(fileObj as string));
+            yield return downloader.StartCoroutine(downloadImage(fileObj as string));
+            yield return downloader.StartCoroutine(renameTemp(fileObj as string));
 
-            yield return cachedTemp.StartCoroutine(downloadImage(iconObj as string));
-            yield return cachedTemp.StartCoroutine(renameTemp(iconObj as string));
+            yield return downloader.StartCoroutine(downloadImage(iconObj as string));
+            yield return downloader.StartCoroutine(renameTemp(iconObj as string));
         }
 
         Debug.Log("[CustomAd] Finished downloading all files.");

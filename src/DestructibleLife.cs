@@ -32,9 +32,9 @@ public class DestructibleLife : MonoBehaviour
 		// Only exactly zero destroys; further hits push Health below zero without repeating it.
 		if (Health == 0)
 		{
-			GameObject gameObject = (GameObject)Object.Instantiate(_disintegrateAnim);
-			gameObject.transform.SetParent(base.gameObject.transform);
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject disintegrate = (GameObject)Object.Instantiate(_disintegrateAnim);
+			disintegrate.transform.SetParent(base.gameObject.transform);
+			disintegrate.transform.localPosition = Vector3.zero;
 			Object.Destroy(base.gameObject, 0.8f);
 		}
 	}

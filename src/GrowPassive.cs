@@ -42,28 +42,28 @@ public class GrowPassive : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        BoxCollider2D selfBullet = other as BoxCollider2D;
+        BoxCollider2D otherBox = other as BoxCollider2D;
 
-        if (selfBullet == null)
+        if (otherBox == null)
         {
             return;
         }
 
-        GrowPassive bulletPassive = selfBullet.GetComponent<GrowPassive>();
-        Entity targetScript = selfBullet.gameObject.GetComponent<Entity>();
-        Bullet targetBullet = selfBullet.gameObject.GetComponent<Bullet>();
+        GrowPassive bulletPassive = otherBox.GetComponent<GrowPassive>();
+        Entity targetScript = otherBox.gameObject.GetComponent<Entity>();
+        Bullet targetBullet = otherBox.gameObject.GetComponent<Bullet>();
 
         //Variation Passed Check
         if (bulletPassive != null && bulletPassive.Id != Id && bulletPassive.Age < Age)
         {
-            Destroy(selfBullet.gameObject);
+            Destroy(otherBox.gameObject);
         }
 
         //Check if enemy and not already hit
-        if (selfBullet.gameObject.tag == "Enemy" && !_targets.Contains(selfBullet.gameObject))
+        if (otherBox.gameObject.tag == "Enemy" && !_targets.Contains(otherBox.gameObject))
         {
-            _targets.Add(selfBullet.gameObject);
-            Source.DoKnockback(this.gameObject, selfBullet.gameObject, Source.KnockbackForce, Source.KnockbackForce, 0.1f);
+            _targets.Add(otherBox.gameObject);
+            Source.DoKnockback(this.gameObject, otherBox.gameObject, Source.KnockbackForce, Source.KnockbackForce, 0.1f);
 
             if (targetScript != null)
             {
@@ -75,7 +75,7 @@ public class GrowPassive : MonoBehaviour
         //Bullet Intercept
         if (Source.BulletIntercept && targetBullet != null && targetBullet.Source.gameObject.tag == "Enemy")
         {
-            Destroy(selfBullet.gameObject);
+            Destroy(otherBox.gameObject);
         }
     }
 }

@@ -132,7 +132,7 @@ public class PowerUpScreenHandler : MonoBehaviour
     /// </summary>
     private void rollChoices()
 	{
-        int count = 0;
+        int min = 0;
         int max;
 
         GameObject powerPopup = _selectScreen.transform.Find("PowerUpPopup").gameObject;
@@ -183,9 +183,9 @@ public class PowerUpScreenHandler : MonoBehaviour
         _rescuePowers.Add(new RescuePower((int)RescIndex.Speed, LocalizableText.getLocalTextAt("power_bspeed"), "Sprites/Powerups/asset_up_speed"));
 
         // Random.Range with int arguments excludes max, so draws fall in 0..31.
-        count = 0;
+        min = 0;
         max = _rescuePowers.Count;
-        int choice_1 = Random.Range(count, max);
+        int choice_1 = Random.Range(min, max);
         // An index is redrawn if it is at or below RescIndex.Aliens and that character is unavailable,
         // or if it is already in AlienIndices or LockedAlienIndices. The loop only ends once an
         // eligible index comes up.
@@ -193,11 +193,11 @@ public class PowerUpScreenHandler : MonoBehaviour
                || GameManager.Instance.AlienIndices().Contains(choice_1)
                || GameManager.Instance.LockedAlienIndices().Contains(choice_1))
 		{
-            choice_1 = Random.Range(count, max);
+            choice_1 = Random.Range(min, max);
         }
 
         // Second Choice
-        int choice_2 = Random.Range(count, max);
+        int choice_2 = Random.Range(min, max);
         // The comparison is by name, not index, so the two slots of one stat (say 14 and 15) are
         // never offered side by side.
         while (_rescuePowers[choice_1].name == _rescuePowers[choice_2].name
@@ -205,18 +205,18 @@ public class PowerUpScreenHandler : MonoBehaviour
                || GameManager.Instance.AlienIndices().Contains(choice_2)
                || GameManager.Instance.LockedAlienIndices().Contains(choice_2))
 		{
-            choice_2 = Random.Range(count, max);
+            choice_2 = Random.Range(min, max);
         }
 
         // Third Choice
-        int choice_3 = Random.Range(count, max);
+        int choice_3 = Random.Range(min, max);
         while (_rescuePowers[choice_1].name == _rescuePowers[choice_3].name
             || _rescuePowers[choice_2].name == _rescuePowers[choice_3].name
             || (!SaveManager.CharacterAvailable(choice_3) && choice_3 <= (int)RescIndex.Aliens)
             || GameManager.Instance.AlienIndices().Contains(choice_3)
             || GameManager.Instance.LockedAlienIndices().Contains(choice_3))
 		{
-            choice_3 = Random.Range(count, max);
+            choice_3 = Random.Range(min, max);
         }
 
         // The tutorial always offers the same three allies, overriding the random draw.

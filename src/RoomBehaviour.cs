@@ -381,14 +381,14 @@ public class RoomBehaviour : MonoBehaviour {
 	private void teleportEnemy()
 	{
 		string enemy = "";
-		float chanceMax = Random.Range(0f, 1f);
+		float roll = Random.Range(0f, 1f);
 		float chance = 0;
 		// Weights are summed in list order, and the first entry whose running total exceeds the
 		// roll wins. Example: chances 0.5, 0.3 and 0.2 with a roll of 0.65 pick the second entry.
 		foreach (RoomManager.EnemySpawn spawn in Manager.EnemyList)
 		{
 			chance += spawn.chance;
-			if (chanceMax < chance)
+			if (roll < chance)
 			{
 				enemy = spawn.path;
 				break;
@@ -1423,7 +1423,7 @@ public class RoomBehaviour : MonoBehaviour {
 		foreach (Vector3 v in DoorPositions)
 		{
 			bool VERTICAL = v == _doorLocs.bottom || v == _doorLocs.top;
-			bool HORIZONTA = v == _doorLocs.left || v == _doorLocs.right;
+			bool HORIZONTAL = v == _doorLocs.left || v == _doorLocs.right;
 			bool VERTICAL_CHECK = w == WallLoc.TOP || w == WallLoc.BOTTOM;
 			bool HORIZONTAL_CHECK = w == WallLoc.LEFT || w == WallLoc.RIGHT;
 			// A door on the top or bottom wall matches tiles within radius along x and within 0.5
@@ -1433,7 +1433,7 @@ public class RoomBehaviour : MonoBehaviour {
 			// side, and MakeWalls gives that tile the corner sprite.
 			if (VERTICAL && (VERTICAL_CHECK || w == WallLoc.ALL) && Mathf.Abs(pos.x - v.x) <= radius && Mathf.Abs(pos.y - v.y) <= 0.5f)
 				return true;
-			if (HORIZONTA && (HORIZONTAL_CHECK || w == WallLoc.ALL) && Mathf.Abs(pos.y - v.y) <= radius && Mathf.Abs(pos.x - v.x) <= 0.5f)
+			if (HORIZONTAL && (HORIZONTAL_CHECK || w == WallLoc.ALL) && Mathf.Abs(pos.y - v.y) <= radius && Mathf.Abs(pos.x - v.x) <= 0.5f)
 				return true;
 		}
 		return false;

@@ -207,11 +207,11 @@ public class RoulleteAnimator : MonoBehaviour
         // Up to 50 random picks from 0..11 for a unit that is locked and available. -1 means none
         // was found, and piece 0 then shows 1500 coins.
         _alienIndex = 0;
-        int _maxtries = 0;
+        int tries = 0;
         do{
             _alienIndex = UnityEngine.Random.Range(0, 12);
-            _maxtries ++;
-            if(_maxtries > 50)
+            tries ++;
+            if(tries > 50)
             {
                 _alienIndex = -1;
                 break;

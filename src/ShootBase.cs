@@ -95,8 +95,8 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 		Destroy(g);
 
 		if (!GameManager.Instance.GameStarted) {
-			GameObject gg = (GameObject)Instantiate(_bar);
-			Destroy(gg, 0.016f);
+			GameObject barCopy = (GameObject)Instantiate(_bar);
+			Destroy(barCopy, 0.016f);
 			g = (GameObject)Instantiate(_alienImpact);
 			Destroy(g.GetComponent<AudioSource>());
 			Destroy(g, 0.016f);

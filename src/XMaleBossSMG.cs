@@ -112,23 +112,23 @@ public class XMaleBossSMG : ShootBase {
 
     public override void OnBeforeMulti(Vector3 origin) {
         //get where the bullet should be spawned
-        float currAngle = gameObject.transform.position.x + _spriteOffset.x;
-        float currAngle2 = gameObject.transform.position.y + _spriteOffset.y;
+        float fromX = gameObject.transform.position.x + _spriteOffset.x;
+        float fromY = gameObject.transform.position.y + _spriteOffset.y;
         Vector2 offsetDestination = TargetFunctions.getSpriteOffset(_currentTarget);
-        float currAngle3 = _currentTarget.transform.position.x + offsetDestination.x;
+        float targetX = _currentTarget.transform.position.x + offsetDestination.x;
         // The angle to the target's offset position is in radians.
-        float angle = Mathf.Atan2(_currentTarget.transform.position.y + offsetDestination.y - currAngle2, currAngle3 - currAngle);
+        float angle = Mathf.Atan2(_currentTarget.transform.position.y + offsetDestination.y - fromY, targetX - fromX);
 
         // The origin's x is mirrored when the target is on the left: origin.x 1 becomes -1 when
         // cos(angle) < 0. The y is never mirrored.
-        currAngle = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
-        currAngle2 = _spriteOffset.y + origin.y;
+        fromX = _spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
+        fromY = _spriteOffset.y + origin.y;
 
         GameObject flash = Instantiate(_particleShoot) as GameObject;
         // The flash is parented to the boss so it moves with it, and ParticleAutoDestroy is added
         // to handle its cleanup.
         flash.transform.SetParent(gameObject.transform);
-        flash.transform.localPosition = new Vector3(currAngle, currAngle2);
+        flash.transform.localPosition = new Vector3(fromX, fromY);
 		flash.name = "EnemyShootParticle";
         ParticleSystem particle = flash.GetComponent<ParticleSystem>();
         particle.Play();
