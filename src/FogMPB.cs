@@ -26,7 +26,7 @@ public class FogMPB : MonoBehaviour {
     /// </summary>
     void Awake()
     {
-        _renderer = gameObject.GetComponent<Renderer>() as Renderer;
+        _renderer = gameObject.GetComponent<Renderer>();
         _mpb = new MaterialPropertyBlock();
         updateMPB();
     }
@@ -58,7 +58,7 @@ public class FogMPB : MonoBehaviour {
         }
         if (_renderer == null)
         {
-            _renderer = gameObject.GetComponent<Renderer>() as Renderer;
+            _renderer = gameObject.GetComponent<Renderer>();
         }
         // The existing block is read first so values set by others survive.
         _renderer.GetPropertyBlock(_mpb);

@@ -148,7 +148,7 @@ public class XMaleBossShotgun : ShootBase {
         // The one-second wait gives the target time to leave the 1.5 radius.
         yield return new WaitForSeconds(1);
         int layer = TargetFunctions.getTargetMask(gameObject);
-        var objects = Physics2D.OverlapCircleAll((Vector2) targetLoc, 1.5f, layer);
+        var objects = Physics2D.OverlapCircleAll(targetLoc, 1.5f, layer);
         foreach (Collider2D c in objects)
         {
         	if (c.GetComponent<Entity>() != null)
