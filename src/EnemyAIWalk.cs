@@ -125,18 +125,18 @@ public class EnemyAIWalk : EnemyAIBase {
 		if(_lastTarget == null) return;
 		
 		// Mathf.Sign(0) returns 1, so an idle enemy counts as facing right here.
-		float s1 = Mathf.Sign(_walkSpeed);
-		float s2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
-		if(s1 != s2) {
+		float dSign = Mathf.Sign(_walkSpeed);
+		float aSign = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
+		if(dSign != aSign) {
 			reverseWalk();
 		}
 	}
 	
 	protected void EntityOnShieldDamage(Bullet bullet) {
 		if(_lastTarget == null) return;
-		float s1 = Mathf.Sign(_walkSpeed);
-		float s2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
-		if(s1 != s2) {
+		float dSign = Mathf.Sign(_walkSpeed);
+		float aSign = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
+		if(dSign != aSign) {
 			reverseWalk();
 		}
 	}

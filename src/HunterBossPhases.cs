@@ -47,8 +47,8 @@ public class HunterBossPhases : MonoBehaviour
     {
         if (Phase == 1) // Face the Player
         {
-            float xMagnitude = GOMacros.getAngleTo(gameObject, bullet.gameObject) * Mathf.Deg2Rad;
-            gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(xMagnitude)) < 0;
+            float angle = GOMacros.getAngleTo(gameObject, bullet.gameObject) * Mathf.Deg2Rad;
+            gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(angle)) < 0;
        
         }
 
@@ -163,8 +163,8 @@ public class HunterBossPhases : MonoBehaviour
     {
         if (Phase == 1) // Face the Player
         {
-            float xMagnitude = GOMacros.getAngleTo(gameObject, bullet.gameObject) * Mathf.Deg2Rad;
-            gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(xMagnitude)) < 0;
+            float angle = GOMacros.getAngleTo(gameObject, bullet.gameObject) * Mathf.Deg2Rad;
+            gameObject.GetComponent<SpriteRenderer>().flipX = Mathf.Sign(Mathf.Cos(angle)) < 0;
 
         }
     }

@@ -166,11 +166,11 @@ public class MechBossVMissiles : ShootBase
 
         // Spawns 25 above the boss and up to 5 to the side of the marker, then aims at the marker.
         // Example: boss y 0, marker (30,-2), spawn (34,25) gives a drop of 27 over 4 sideways.
-        float toX = targetLoc.x + UnityEngine.Random.Range(-5f,5f);
-        float toY = this.gameObject.transform.position.y + 25;
-        float angle = Mathf.Atan2(targetLoc.y - toY, targetLoc.x - toX);
+        float spawnX = targetLoc.x + UnityEngine.Random.Range(-5f,5f);
+        float spawnY = this.gameObject.transform.position.y + 25;
+        float angle = Mathf.Atan2(targetLoc.y - spawnY, targetLoc.x - spawnX);
 
-        var bullet = (GameObject)Instantiate(_bulletPrefab, new Vector3(toX, toY, 0), this.transform.rotation);
+        var bullet = (GameObject)Instantiate(_bulletPrefab, new Vector3(spawnX, spawnY, 0), this.transform.rotation);
         // Needs an object named GameStage in the scene, looked up on every rocket.
         bullet.transform.SetParent(GameObject.Find("GameStage").transform);
         bullet.transform.RotateAroundLocal(Vector3.forward, -90);

@@ -109,8 +109,8 @@ public class TronShoot : ShootBase {
 		// obstacles and bounces fully with no friction. The delayed call is tied to the shooter,
 		// not the bullet.
 		LeanTween.delayedCall(gameObject, 0.08f, delegate(){
-			int tacheLayer = (1<<LayerMask.NameToLayer("Obstacles"));
-			cc.CollisionMask = tacheLayer;
+			int mask = (1<<LayerMask.NameToLayer("Obstacles"));
+			cc.CollisionMask = mask;
 			cc.bounce = 1;
 			cc.friction = 0;
 		});
@@ -171,10 +171,10 @@ public class TronShoot : ShootBase {
 		if(SaveManager.Instance.GetUpgradeForUnit(13, 2)>0){
 			bullet.Damage+=6;
 		}
-		int tacheLayer = (1<<LayerMask.NameToLayer("Obstacles"));
-		tacheLayer |= (1<<LayerMask.NameToLayer("Players"));
-		tacheLayer |= (1<<LayerMask.NameToLayer("Destructibles"));
-		cc.CollisionMask = tacheLayer;
+		int mask = (1<<LayerMask.NameToLayer("Obstacles"));
+		mask |= (1<<LayerMask.NameToLayer("Players"));
+		mask |= (1<<LayerMask.NameToLayer("Destructibles"));
+		cc.CollisionMask = mask;
 		
 		bullet.HP--;
 		bullet.RefreshTargets();

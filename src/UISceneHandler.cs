@@ -159,10 +159,10 @@ public class UISceneHandler : MonoBehaviour {
 
     void checkUnityObjects()
     {
-        List<GameObject> names = new List<GameObject>();
-        names.AddRange(SceneManager.GetActiveScene().GetRootGameObjects());
+        List<GameObject> roots = new List<GameObject>();
+        roots.AddRange(SceneManager.GetActiveScene().GetRootGameObjects());
         
-        foreach (GameObject c in names)
+        foreach (GameObject c in roots)
         {
             Trace.Log(c.name);
             

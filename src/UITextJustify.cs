@@ -39,12 +39,12 @@ public class UITextJustify : MonoBehaviour {
     }
 
     int totalLength(List<string> words) {
-        int avg = 0;
+        int total = 0;
         foreach (string w in words) {
-            avg += w.Length;
+            total += w.Length;
         }
 
-        return avg + words.Count;
+        return total + words.Count;
     }
 
     void Start()
