@@ -140,8 +140,7 @@ public class HunterBossSMissiles : ShootBase
     {
         for (int i = 0; i < 1; i++)
         {
-            Vector3 offsetTarget = lastTargetLoc;
-            StartCoroutine(explosion(offsetTarget));
+            StartCoroutine(explosion(lastTargetLoc));
         }
     }
 

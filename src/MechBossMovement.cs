@@ -135,14 +135,14 @@ public class MechBossMovement : MonoBehaviour
         }
 
         // Uses the y after the step above, so vertical follow or run adds to it.
-        float uOrD = (targetY - _currentPos.y);
+        float gapY = (targetY - _currentPos.y);
         if (FollowY)
         {
-            _currentPos.y += uOrD * Speed;
+            _currentPos.y += gapY * Speed;
         }
         else if (RunY)
         {
-            _currentPos.y -= uOrD * Speed;
+            _currentPos.y -= gapY * Speed;
         }
 
         // Clamp returns the bound itself, so the exact equality checks below hold whenever the

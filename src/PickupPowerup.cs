@@ -123,8 +123,8 @@ public class PickupPowerup : PickUpBase {
 			}
 		}
 		foreach (GameObject target in list) {
-			GameObject go2 = (GameObject) Instantiate (AssetManager.Instance.Load("YellowExplosion"), target.transform.position + (Vector3)TargetFunctions.getSpriteOffset (target), target.transform.rotation);
-			ParticleSystem ps = go2.GetComponent<ParticleSystem>();
+			GameObject explosion = (GameObject) Instantiate (AssetManager.Instance.Load("YellowExplosion"), target.transform.position + (Vector3)TargetFunctions.getSpriteOffset (target), target.transform.rotation);
+			ParticleSystem ps = explosion.GetComponent<ParticleSystem>();
 			ps.GetComponent<Renderer>().sortingLayerName = "Animations";
 			var buff = new BuffBase ();
 			switch (_type) {
@@ -137,7 +137,7 @@ public class PickupPowerup : PickUpBase {
 				break;
 			}
 			ps.Play();
-			go2.AddComponent<ParticleAutoDestroy>();
+			explosion.AddComponent<ParticleAutoDestroy>();
 		}
 		switch (_type) {
 		case PickUpPowerType.RAPIDFIRE:

@@ -319,10 +319,10 @@ public class PostStoryHandler : MonoBehaviour
             });
 
         // The gamepad canvas may not exist in every scene, so it is only hidden when found.
-        var objTmp = GameObject.Find("RandomMissionUI/CanvasGamepad");
-        if (objTmp)
+        var gamepadCanvas = GameObject.Find("RandomMissionUI/CanvasGamepad");
+        if (gamepadCanvas)
         {
-            objTmp.SetActive(false);
+            gamepadCanvas.SetActive(false);
         }
 
     }

@@ -378,18 +378,18 @@ public class PowerUpScreenHandler : MonoBehaviour
         {
             // The new ally spawns at the owner's position under GameStage, takes no player or
             // touch input, and joins the owner's clone list. ResetEntity runs after it is set up.
-            GameObject newr = GameManager.Instance.CreateAlien(i);
-            GOMacros.SetVisible(newr, true);
-            newr.SetActive(true);
-            newr.transform.SetParent(GameObject.Find("GameStage").transform);
-            newr.transform.position = _owner.transform.position;
-            newr.GetComponent<CharControl>().ReceivePlayerInput = false;
-            newr.GetComponent<PlayerControl>().TouchInput = false;
-            newr.GetComponent<CharControl>().CloneNumber = 0;
-            _owner.GetComponent<CharControl>().CloneAdd(newr);
-            newr.GetComponent<Entity>().ResetEntity();
+            GameObject ally = GameManager.Instance.CreateAlien(i);
+            GOMacros.SetVisible(ally, true);
+            ally.SetActive(true);
+            ally.transform.SetParent(GameObject.Find("GameStage").transform);
+            ally.transform.position = _owner.transform.position;
+            ally.GetComponent<CharControl>().ReceivePlayerInput = false;
+            ally.GetComponent<PlayerControl>().TouchInput = false;
+            ally.GetComponent<CharControl>().CloneNumber = 0;
+            _owner.GetComponent<CharControl>().CloneAdd(ally);
+            ally.GetComponent<Entity>().ResetEntity();
 
-            AnalyticsService.Manager.LogPowerup("Rescue " + newr.name, (int)GameManager.Instance.Mode, GameManager.Instance.GetGameModeLevel());
+            AnalyticsService.Manager.LogPowerup("Rescue " + ally.name, (int)GameManager.Instance.Mode, GameManager.Instance.GetGameModeLevel());
             AnalyticsService.Manager.LogPowerupAlien(_rescuePowers[i].name, (int)GameManager.Instance.Mode, GameManager.Instance.GetGameModeLevel());
         }
         else if (i <= _rescuePowers.Count)

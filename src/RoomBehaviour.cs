@@ -210,12 +210,12 @@ public class RoomBehaviour : MonoBehaviour {
 	{
 		// A child named Static is required. Only what is parented there gets batched, so doors,
 		// lasers, saws, doodads and lights stay movable.
-		GameObject z = gameObject.transform.Find("Static").gameObject;
-		z.isStatic = true;
-		var ts = z.GetComponentsInChildren<Transform>();
+		GameObject staticRoot = gameObject.transform.Find("Static").gameObject;
+		staticRoot.isStatic = true;
+		var ts = staticRoot.GetComponentsInChildren<Transform>();
 		foreach (Transform t in ts)
 			t.gameObject.isStatic = true;
-		StaticBatchingUtility.Combine(z);
+		StaticBatchingUtility.Combine(staticRoot);
 	}
 
 	private void alignPrevious()
@@ -760,10 +760,10 @@ public class RoomBehaviour : MonoBehaviour {
 			bool isCorner = i == 0 || i == Size.x-1;
 		    // Corners are never doors. Door tiles go under the room root rather than Static, so
 		    // they stay movable after MakeStatic.
-		    bool g1 = isInDoorRange(pos, 3, WallLoc.BOTTOM) && !isCorner;
-			bool g2 = isInOtherRoomRange(pos);
+		    bool isDoorTile = isInDoorRange(pos, 3, WallLoc.BOTTOM) && !isCorner;
+			bool inOtherRoom = isInOtherRoomRange(pos);
 
-			if (!g1)
+			if (!isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load(_roomPath));
 				o.transform.SetParent(gameObject.transform.Find("Static"));
@@ -789,14 +789,14 @@ public class RoomBehaviour : MonoBehaviour {
 				_walls.Add(o);
 
 				// No shadow is added under tiles that also lie inside another room.
-				if (!g2)
+				if (!inOtherRoom)
 				{
 					GameObject shadow = (GameObject) Instantiate(AssetManager.Instance.Load("RoomShadow"));
 					shadow.transform.SetParent(o.transform);
 					shadow.transform.localPosition = new Vector3(0, -1, 0);
 				}
 			}
-			else if (g1)
+			else if (isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load("RoomDoor"));
 				o.transform.SetParent(gameObject.transform);
@@ -815,9 +815,9 @@ public class RoomBehaviour : MonoBehaviour {
 		// them.
 		for (int i = 1; i < Size.y - 1; i++)
 		{
-		    bool g1 = isInDoorRange(pos, 3, WallLoc.LEFT);
-		    bool g2 = isInOtherRoomRange(pos);
-			if (!g1)
+		    bool isDoorTile = isInDoorRange(pos, 3, WallLoc.LEFT);
+		    bool inOtherRoom = isInOtherRoomRange(pos);
+			if (!isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load(_roomPath));
 				o.transform.SetParent(gameObject.transform.Find("Static"));
@@ -832,7 +832,7 @@ public class RoomBehaviour : MonoBehaviour {
 
 				_walls.Add(o);
 			}
-			else if (g1)
+			else if (isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load("RoomDoor"));
 				o.transform.SetParent(gameObject.transform);
@@ -850,10 +850,10 @@ public class RoomBehaviour : MonoBehaviour {
 		for (int i = 0; i < Size.x; i++)
 		{
 			bool isCorner = i == 0 || i == Size.x - 1;
-			bool g1 = isInDoorRange(pos, 3, WallLoc.TOP) && !isCorner;
-			bool g2 = isInOtherRoomRange(pos);
+			bool isDoorTile = isInDoorRange(pos, 3, WallLoc.TOP) && !isCorner;
+			bool inOtherRoom = isInOtherRoomRange(pos);
 
-			if (!g1)
+			if (!isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load(_roomPath));
 				o.transform.SetParent(gameObject.transform.Find("Static"));
@@ -878,14 +878,14 @@ public class RoomBehaviour : MonoBehaviour {
 
 				_walls.Add(o);
 
-				if (!g2)
+				if (!inOtherRoom)
 				{
 					GameObject shadow = (GameObject) Instantiate(AssetManager.Instance.Load("RoomShadow"));
 					shadow.transform.SetParent(o.transform);
 					shadow.transform.localPosition = new Vector3(0, -1, 0);
 				}
 			}
-			else if (g1)
+			else if (isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load("RoomDoor"));
 				o.transform.SetParent(gameObject.transform);
@@ -902,9 +902,9 @@ public class RoomBehaviour : MonoBehaviour {
 		pos = new Vector3(s.x -1 +0.5f, -s.y + 1 + 0.5f);
 		for (int i = 1; i < Size.y - 1; i++)
 		{
-		    bool g1 = isInDoorRange(pos, 3, WallLoc.RIGHT);
-		    bool g2 = isInOtherRoomRange(pos);
-			if (!g1)
+		    bool isDoorTile = isInDoorRange(pos, 3, WallLoc.RIGHT);
+		    bool inOtherRoom = isInOtherRoomRange(pos);
+			if (!isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load(_roomPath));
 				o.transform.SetParent(gameObject.transform.Find("Static"));
@@ -919,7 +919,7 @@ public class RoomBehaviour : MonoBehaviour {
 
 				_walls.Add(o);
 			}
-			else if (g1)
+			else if (isDoorTile)
 			{
 				GameObject o = (GameObject) Instantiate(AssetManager.Instance.Load("RoomDoor"));
 				o.transform.SetParent(gameObject.transform);

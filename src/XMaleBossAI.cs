@@ -139,14 +139,14 @@ public class XMaleBossAI : EnemyAIBase
 		// A negative value means the target is nearer than RangeToTarget. Example: boss x 20,
 		// target x 23, range 5 gives 3 - 5 = -2, so a running boss jumps away.
 		float xFromTarget = Mathf.Abs(bx - cx) - RangeToTarget;
-		// _isFiring is always false here, because the check above returned. So g is 0.016.
-		float g = (_isFiring ? (0.5F) : (0.016F));
+		// _isFiring is always false here, because the check above returned. So jumpDelay is 0.016.
+		float jumpDelay = (_isFiring ? (0.5F) : (0.016F));
 		if ((WillRun && xFromTarget < 0) || (WillFollow && xFromTarget > 0))
 		{
 
 			// This is set before the delayed call so later ticks do not queue more jumps.
 			_forcedJump = true;
-			LeanTween.delayedCall(gameObject, g, () => {
+			LeanTween.delayedCall(gameObject, jumpDelay, () => {
 				// If firing began during the delay, the jump is dropped. Ten dropped jumps clear
 				// _isFiring.
 				if (_isFiring)
