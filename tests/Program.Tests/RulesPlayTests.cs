@@ -269,8 +269,8 @@ public class RulesPlayTests
 		Take(Drop("asset_regen"));
 		// For its half second the HUD's power list shows the leader's regen, with its icon and text.
 		EngineLoop.Step(0.02f);
-		Transform icon = GameObject.Find("CanvasUI/Power List").transform.GetChild(1);
-		Assert.Equal(("asset_regen", "100"), (icon.Find("Icon").GetComponent<Image>().sprite.name, icon.Find("Ammo/Text").GetComponent<Text>().text));
+		Transform entry = GameObject.Find("CanvasUI/Power List").transform.GetChild(1);
+		Assert.Equal(("asset_regen", "100"), (entry.Find("Icon").GetComponent<Image>().sprite.name, entry.Find("Ammo/Text").GetComponent<Text>().text));
 		EngineLoop.Run(0.6f);
 		Assert.Equal(heroLife.GetMaxHealth(), heroLife.GetHealth());
 		Assert.Equal(allyLife.GetMaxHealth(), allyLife.GetHealth());

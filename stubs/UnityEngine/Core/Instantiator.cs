@@ -19,10 +19,10 @@ namespace UnityEngine
 			if (source == null) return original.CloneAsset();
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<GameObject> all = new List<GameObject>();
-			List<Component> pairs = new List<Component>();
-			GameObject root = CopyTree(source, map, all, pairs);
+			List<Component> copiedComponents = new List<Component>();
+			GameObject root = CopyTree(source, map, all, copiedComponents);
 			root.name = source.name + "(Clone)";
-			foreach (Component c in pairs) CopyFields(c, map[c], map, 0);
+			foreach (Component c in copiedComponents) CopyFields(c, map[c], map, 0);
 			if (source.transform.parent != null && !source.dormant && parent == null)
 			{
 				root.transform.localPosition = source.transform.position;
@@ -38,7 +38,7 @@ namespace UnityEngine
 			return (Object)map[original];
 		}
 
-		static GameObject CopyTree(GameObject source, Dictionary<object, object> map, List<GameObject> all, List<Component> pairs)
+		static GameObject CopyTree(GameObject source, Dictionary<object, object> map, List<GameObject> all, List<Component> copiedComponents)
 		{
 			GameObject go = new GameObject(source.name, true);
 			go.tag = source.tag;
@@ -53,18 +53,18 @@ namespace UnityEngine
 			go.transform.localRotation = st.localRotation;
 			go.transform.localScale = st.localScale;
 			map[st] = go.transform;
-			pairs.Add(st);
+			copiedComponents.Add(st);
 			foreach (Component c in source.components)
 			{
 				if (c is Transform || c.destroyed) continue;
 				Component copy = go.AddComponent(c.GetType(), false);
 				if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
 				map[c] = copy;
-				pairs.Add(c);
+				copiedComponents.Add(c);
 			}
 			foreach (Transform child in st.children)
 			{
-				GameObject childCopy = CopyTree(child.gameObject, map, all, pairs);
+				GameObject childCopy = CopyTree(child.gameObject, map, all, copiedComponents);
 				childCopy.transform.SetParent(go.transform, false);
 			}
 			return go;
