@@ -149,17 +149,14 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 			_cooldownBar.name = "CooldownBar";
 
 			_cooldownBar.transform.SetParent(gameObject.transform);
-
-			_cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
-
-			initCooldownBar();
 		}
 		else {
 			_cooldownBar = existingBar.gameObject;
-			_cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
-
-			initCooldownBar();
 		}
+
+		_cooldownBarScript = _cooldownBar.GetComponent<LifebarScript>();
+
+		initCooldownBar();
 
 		// bullet impact
 		if (gameObject.tag == "Player") {
