@@ -11,12 +11,13 @@ public class DisplacementsEffect : MonoBehaviour
 
 	/// <summary>
 	/// Blits the frame through pass 0 of DisplacementMaterial; with no shader or material set,
-	/// nothing is blitted.
+	/// the frame is passed on unchanged.
 	/// </summary>
 	void OnRenderImage (RenderTexture source, RenderTexture destination)
 	{
 		if (DisplacementShader == null || DisplacementMaterial == null)
 		{
+			Graphics.Blit(source, destination);
 			return;
 		}		
 		Graphics.Blit(source, destination, DisplacementMaterial, 0);

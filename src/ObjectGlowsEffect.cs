@@ -20,6 +20,7 @@ public class ObjectGlowsEffect : MonoBehaviour {
     {
         if (OGShader == null || OGMaterial == null)
         {
+            Graphics.Blit(source, destination);
             return;
         }
 
