@@ -180,7 +180,7 @@ public class ScrollFilmLayer : MonoBehaviour
                 if (i != _autoIndex)
                 {
                     _autoIndex = i;
-                    gameObject.SendMessage("OnAutoSelect", SendMessageOptions.DontRequireReceiver); //反応していたスクロールの位置をここで教える
+                    gameObject.SendMessage("OnAutoSelect", this, SendMessageOptions.DontRequireReceiver); //反応していたスクロールの位置をここで教える
                 }
 
             }
@@ -459,7 +459,7 @@ public class ScrollFilmLayer : MonoBehaviour
         _contentStartPos = _procPos;
         _contentEndPos = _procPos;
 
-        gameObject.SendMessage("OnScrollSnap", SendMessageOptions.DontRequireReceiver); //最後にアニメーションをつける
+        gameObject.SendMessage("OnScrollSnap", this, SendMessageOptions.DontRequireReceiver); //最後にアニメーションをつける
 
     }
 

@@ -20,16 +20,16 @@ public class ShopScrollerHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the first snap or auto-select is handled. Once _scrollFilm is set, later calls from
-    /// either event do nothing.
+    /// Each snap or auto-select selects the scroller's current item. The scroller that sent the
+    /// first one is kept in _scrollFilm.
     /// </summary>
     public void OnScrollSnap(ScrollFilmLayer pSender)
     {
         if (_scrollFilm == null)
         {
             _scrollFilm = pSender;
-            selectItem(_scrollFilm.GetCurrentItem(), 0);
         }
+        selectItem(_scrollFilm.GetCurrentItem(), _scrollFilm.GetItems().IndexOf(_scrollFilm.GetCurrentItem()));
     }
 
     public void OnAutoSelect(ScrollFilmLayer pSender)
@@ -37,8 +37,8 @@ public class ShopScrollerHandler : MonoBehaviour
         if (_scrollFilm == null)
         {
             _scrollFilm = pSender;
-            selectItem(_scrollFilm.GetCurrentItem(), 0);
         }
+        selectItem(_scrollFilm.GetCurrentItem(), _scrollFilm.GetItems().IndexOf(_scrollFilm.GetCurrentItem()));
     }
 
     /// <summary>

@@ -141,6 +141,35 @@ public class ShopTests
 		Assert.Equal(0, SaveManager.Instance.GetCoins());
 	}
 
+	/// <summary>Takes what the item scroller selects, in the place of the item info panel.</summary>
+	class ItemInfo : MonoBehaviour
+	{
+		public GameObject Item;
+		public int Index = -1;
+		void SetInfo(GameObject item) { Item = item; }
+		void SetUpgrades(int index) { Index = index; }
+	}
+
+	[Fact]
+	public void ItemScrollerSelectsEachItemItSnapsTo()
+	{
+		StartMenu("items");
+		ItemInfo info = new GameObject("Item Info").AddComponent<ItemInfo>();
+		GameObject view = Ui("Item Scroller/Scroll View", typeof(ScrollRect), typeof(ScrollFilmLayer), typeof(ShopScrollerHandler));
+		for (int i = 0; i < 3; i++) Ui("Item Scroller/Scroll View/Viewport/Content/Item" + i);
+		EngineLoop.Step(Frame);
+		Assert.Equal((view.GetComponent<ScrollFilmLayer>().GetItems()[0], 0), (info.Item, info.Index));
+
+		// Each later snap selects its item too: full scale, the others at 0.9.
+		view.GetComponent<ScrollFilmLayer>().SnapToIndex(2);
+		EngineLoop.Run(0.2f);
+		Assert.Equal(("Item2", 2), (info.Item.name, info.Index));
+		view.GetComponent<ScrollFilmLayer>().SnapToIndex(1);
+		EngineLoop.Run(0.2f);
+		Assert.Equal(("Item1", 1), (info.Item.name, info.Index));
+		Assert.Equal((1f, 0.9f), (info.Item.transform.localScale.x, GameObject.Find("Item Scroller/Scroll View/Viewport/Content/Item2").transform.localScale.x));
+	}
+
 	[Fact]
 	public void UpgradesStopAtTheirCapAndShortCoinsBuyNothing()
 	{
