@@ -54,20 +54,19 @@ public class VirtualPadHandler : MonoBehaviour
 			_controlImage.sprite = AssetManager.Instance.LoadSprite("UI/Version6/img_touch_screen");
 		}
 
-		if(!Application.isMobilePlatform && !Application.isEditor)
-		{
-			_controls.transform.localScale = Vector3.zero;
-		}
-
 		resetScale();
 	}
 
 	void resetScale()
 	{
 		// The saved size maps linearly to a scale: size 0 gives 0.25 and size 5 gives 0.25 + 5 *
-		// 0.15 = 1.0.
+		// 0.15 = 1.0. Outside mobile and the editor the on-screen pad is hidden at scale 0.
 		float scale = 0.25f + SaveManager.Instance.GetGamepadSize()*0.15f;
 		GOMacros.SetScale(_controls, scale, scale, 1);
+		if(!Application.isMobilePlatform && !Application.isEditor)
+		{
+			_controls.transform.localScale = Vector3.zero;
+		}
 	}
 	
 	void Update () 

@@ -135,6 +135,25 @@ public class SettingsTests
 		string folder = NewFolder();
 		Start(folder);
 		Assert.True(ShowsOnScreenPad());
+		// On a desktop player the on-screen pad is hidden at scale 0, also after the pause popup's
+		// Controls choice (VirtualPadHandler.TogglePad); on a phone it has the chosen size.
+		Transform pad = GameObject.Find("CanvasGamepad/Controls").transform;
+		Assert.Equal(Vector3.zero, pad.localScale);
+		pad.GetComponent<VirtualPadHandler>().TogglePad();
+		GameObject.Find("CanvasTransition/PopupControls(Clone)").GetComponent<PopupControlsHandler>().UseKeys(5);
+		Assert.Equal(Vector3.zero, pad.localScale);
+		RuntimePlatform desktop = Application.platform;
+		Application.platform = RuntimePlatform.Android;
+		try
+		{
+			Start(folder);
+			Assert.True(ShowsOnScreenPad());
+			Assert.Equal(Vector3.one, GameObject.Find("CanvasGamepad/Controls").transform.localScale);
+		}
+		finally
+		{
+			Application.platform = desktop;
+		}
 
 		// The controls popup's touch choice (PopupControlsHandler.UseTouch).
 		SaveManager.Instance.SetGamepad(0);
